@@ -1,0 +1,154 @@
+namespace UpgdWiz
+{
+    using System.Collections.Generic;
+    using System.Threading;
+    using System;
+    using System.Diagnostics;
+    using System.IO.Ports;
+    using System.Net;
+    using System.Net.Sockets;
+    using System.Windows.Forms;
+    using System.Xml.Serialization;
+
+    using BottomBarChild = System.Int32;
+    using Load = Galdevia.IPOffice.WhoIs2.Model.LocatedIPOffice.Load;
+    using LocType = Systems.Common.Net.UDPLocate.LocType;
+
+    public partial class UpgradeWiz : System.Windows.Forms.Form
+    {
+        #region Member Variables
+        #region Enum
+        public enum WizardDisplayTypes
+        {
+            DisplayUpgrade,
+            DisplayLocate,
+            DisplayLocateOldPwdFormat,
+            DisplayLocateDontShowUser,
+            DisplayExternal,
+            DisplayWAN3
+        }
+
+        private enum UpgradeResultValue : int
+        {
+            IP500V2_INSUFFICIENT_MEMORY = 101
+        }
+
+        private enum DistributionType : int
+        {
+            undefined_distribution = 0,
+            na_distribution = 1,
+            bt_distribution = 2,
+            ipnc_distribution = 3,
+            ip400_distribution = 4,
+            unknown_distribution = 5
+        }
+        #endregion
+
+        #region Private/Protected Member Variables
+        private static CfgFile cfg = new CfgFile("bin.cfg");
+        /// <summary>
+        /// Zero means no MessageBoxOptions flags are set.
+        /// </summary>
+        private static MessageBoxOptions rtloptions = 0;
+        private static bool bReloadAnyway = false;
+        /// <summary>
+        /// Static and public, so any code can change it, and the change affects every instance.
+        /// </summary>
+        public static bool IsMidMarketLaunch = false;
+        private static string _ManagerVersion = string.Empty;
+        private static TraceSource ts = new TraceSource("UpgradeWizardTracing");
+        private static readonly string reservedCharacters = "!*'();:@&=+$,/?%#[]";
+        /// <summary>
+        /// Static, so a lock on this object serialises callers across every UpgradeWiz instance,
+        /// not just one form.
+        /// </summary>
+        private static readonly object _object = new object();
+        #endregion
+        #endregion
+        #region Private/Protected Types
+        /// <summary>
+        /// Data Structure to temporarily hold whois data. Created by background thread and passed to form.
+        /// </summary>
+        private class WhoIsData
+        {
+            private string m_ipaddr;
+            private string m_data;
+            private string m_localEndpoint;
+            /// <summary>
+            /// This constructor leaves the local endpoint unset, so LocalNICAddress returns null
+            /// for data built this way.
+            /// </summary>
+            public WhoIsData(string sIPAddr, string sData)
+            {
+                m_ipaddr = sIPAddr;
+                m_data = sData;
+            }
+
+            public WhoIsData(string sIPAddr, string sData, string sLocalEndpoint)
+            {
+                m_ipaddr = sIPAddr;
+                m_data = sData;
+                m_localEndpoint = sLocalEndpoint;
+            }
+
+            public string Address => m_ipaddr;
+            public string LocalNICAddress => m_localEndpoint;
+
+            public string Data => m_data;
+        }
+
+        public class WebClientEx : WebClient
+        {
+            /// <summary>
+            /// The value is in milliseconds. The default of 300000 is 5 minutes (300000 / 1000 /
+            /// 60).
+            /// </summary>
+            public int Timeout
+            {
+                get { return _timeout; }
+                set { _timeout = value; }
+            }
+
+            /// <summary>
+            /// Returns a <see cref="T:System.Net.WebRequest"/> object for the specified resource.
+            /// </summary>
+            /// 
+            /// <returns>
+            /// A new <see cref="T:System.Net.WebRequest"/> object for the specified resource.
+            /// </returns>
+            /// <param name="address">A <see cref="T:System.Uri"/> that identifies the resource to request.</param><filterpriority>1</filterpriority>
+            protected override WebRequest GetWebRequest(Uri address)
+            {
+                // The timeout is read only here, when each request is built, so a new Timeout
+                // value takes effect from the next request onward.
+                WebRequest webRequest = base.GetWebRequest(address);
+                webRequest.Timeout = Timeout; // value in millsecs. 
+                return webRequest;
+            }
+
+            // Overridden return a web response with my timeout of 5 minutes.
+            private int _timeout = 300000;
+        }
+
+        // Delegates
+        private delegate void FoundIPOCallback(Galdevia.IPOffice.WhoIs2.Model.LocatedIPOffice lipo);
+        #endregion
+    }
+
+    public class SCNRuleData
+    {
+        private List<string> _ipFilterList;
+        public List<string> IPFilterList => _ipFilterList;
+        private string _allowedVersion = "";
+        public string MaxAllowedVersion => _allowedVersion;
+
+        public SCNRuleData(List<string> ipFilterList, string allowedVersion)
+        {
+            // The list is stored by reference, not copied, so later changes the caller makes to it
+            // appear in IPFilterList. A null list is kept as null.
+            _ipFilterList = ipFilterList;
+            // This always replaces the "" default, so passing null makes MaxAllowedVersion null.
+            _allowedVersion = allowedVersion;
+        }
+    }
+}

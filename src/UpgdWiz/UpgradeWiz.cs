@@ -1,0 +1,802 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Data;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Diagnostics;
+using System.Windows.Forms;
+using System.Globalization;
+using System.Security.Cryptography;
+using System.Xml.Serialization;
+using Galdevia.IPOffice.WhoIs2.Helpers;
+using Galdevia.IPOffice.WhoIs2;
+using Galdevia.IPOffice.WhoIs2.Model;
+using System.Net.NetworkInformation;
+using Galdevia.IPOffice.WhoIs2.Helpers.Crypto;
+using System.Timers;
+using Galdevia.IPO.UpgWiz.Logger;
+using Microsoft.Win32;
+using Galdevia.IPOffice.UpgWiz;
+using Galdevia.UpgradeWizard.ScnInterop;
+using Galdevia.IPOffice.UpgradeWizard;
+
+namespace UpgdWiz {
+    public partial class UpgradeWiz : System.Windows.Forms.Form {
+
+        private void btnUpgrade_Click(object sender, System.EventArgs e) {
+            DialogResult retCnclDiscovery = DialogResult.Yes;
+            // In plain locate mode the click does nothing: DialogResult None keeps the form open.
+            // It proceeds only if one of the listed modes holds or BuildVersionCoreHigherThanMgr
+            // returns true.
+            if (displaytype == UpgradeWiz.WizardDisplayTypes.DisplayLocate && (!IsSecurityLocate) &&
+                (!IsEmbeddedLocate && !ErasingSecuritySetting && !ErasingConfigurationSetting && !SystemShutdownMode && !RebootLocateMode && !BuildVersionCoreHigherThanMgr())) {
+                DialogResult = DialogResult.None;
+                return;
+            }
+            // The question appears only in SCN discovery with more than one item checked while
+            // discovery is still running. Otherwise retCnclDiscovery stays Yes.
+            if ((_scnDiscovery) && (pbx_list.CheckedItems.Count > 1) && IsDiscoveryInProgress()) {
+                retCnclDiscovery = ShowMessageBox(this, Properties.Resources.SCN_DISC_IN_PROGRESS + "\n" + Properties.Resources.DO_CONTINUE, Properties.Resources.sEmpty, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+            }
+            if (retCnclDiscovery == DialogResult.Yes) {
+                // All discovery sources are stopped before the checked list is read, so no new
+                // results arrive while credentials are gathered.
+                whoisTimer.Enabled = false;
+                whois_worker.CancelAsync();
+                m_TCPDiscovery.StopScan();
+                WhoIsTmr.Stop();
+                // The WAN3 display closes with OK and no login prompt.
+                if (displaytype == WizardDisplayTypes.DisplayWAN3) {
+                    DialogResult = DialogResult.OK;
+                    Close();
+                    return;
+                }
+                m_upgrading = (displaytype == WizardDisplayTypes.DisplayUpgrade);
+                WISystems WiSys = null;
+                ListView.CheckedListViewItemCollection lvic = pbx_list.CheckedItems;
+                bool bHasLoggedIn = false;
+                string savedUsername = "";
+                string savedPassword = "";
+
+                #region set scn mode limited or unlimited
+                // Outside SCN discovery, scnMode keeps its previous value.
+                if (_scnDiscovery) {
+                    if (pbx_list.CheckedItems.Count > 1) {
+                        scnMode = true;
+                    }
+                    else {
+                        scnMode = false;
+                    }
+                }
+                #endregion
+                if (p != null)
+                    p(false);
+                #region 8.0 Requirements, login prompt message
+                Login3p2 login3p2Login = null;
+                string finalPasswordForCredentialTransfer = null;
+                bool ipFamilyYSoFamilyForwarding = false;
+                // The DevMode registry value enables credential forwarding when any checked item's
+                // parent differs from the first checked item's parent. Forwarding shows the reuse
+                // option on upgrade logins and lets one password be sent to later units.
+                if ((Convert.ToBoolean(m_regKey.GetValue("DevMode", false), CultureInfo.InvariantCulture))
+                    && lvic.Count > 1) {
+                    WISystems rootOne = (WISystems)lvic[0].Tag;
+                    for (int i = 1; i < lvic.Count; ++i) {
+                        WISystems selected = (WISystems)lvic[i].Tag;
+                        if (selected.Parent != rootOne.Parent) {
+                            ipFamilyYSoFamilyForwarding = true;
+                            break;
+                        }
+                    }
+                }
+                #endregion
+                for (int i = 0; i < lvic.Count; ++i) {
+                    WISystems sys = (WISystems)lvic[i].Tag;
+                    // This blocking check returns before any controls are disabled, so the dialog
+                    // stays usable.
+                    if (sys.Parent.CFG != null &&
+                        m_upgrading &&
+                        WarnLowerRelease81_build65(sys.Parent.CFG, sys)
+                    ) {
+                        ShowMessageBox(this, Properties.Resources.sUpgradeFromReleaseLower81,
+                                Properties.Resources.sUpgrade, MessageBoxButtons.OK,
+                                MessageBoxIcon.Warning);
+
+                        return;
+                    }
+                    // The mode-change question is asked only for CPU items while upgrading.
+                    // Answering No abandons the whole click.
+                    if (sys.IsCPU && m_upgrading && WarnIfBinaryVariantDoesNotMatchMode(sys)
+                        && ShowMessageBox(this, Properties.Resources.sUpgradeModeChangeWarning,
+                                sys.Name, MessageBoxButtons.YesNo,
+                                MessageBoxIcon.Exclamation) == DialogResult.No) {
+                        return;
+                    }
+                    // The prompt is skipped when the previously prompted item is this item's
+                    // parent, so a module listed right after its own unit reuses the unit's login
+                    // instead of asking again.
+                    if (WiSys != sys.Parent) {
+                        WiSys = sys;
+                        // The user is asked only when no password is stored or validation is
+                        // turned off.
+                        if (string.IsNullOrEmpty(WiSys.Password) || !chkValidate.Checked) {
+                            if (!GoAuto.Enabled) {
+                                bool bDontUseUsername = true;
+                                DialogResult drResult = DialogResult.None;
+                                string userPwd = null;
+                                string user = null;
+
+                                // One Login3p2 is created on first need and shared by the rest of
+                                // the loop. With several items checked it is built in SCN mode
+                                // when scnMode or SCN security discovery is on.
+                                if (sys.Version32AndHigher && (displaytype == WizardDisplayTypes.DisplayLocate || displaytype == WizardDisplayTypes.DisplayLocateDontShowUser)) {
+                                    if (login3p2Login == null) {
+                                        if (lvic.Count > 1)
+                                            login3p2Login = new Login3p2((scnMode || this.SCNSecurityDiscoveryMode));
+                                        else
+                                            login3p2Login = new Login3p2();
+
+                                        login3p2Login.IsSecurityLogin = IsSecurityLocate;
+                                        if (!string.IsNullOrEmpty(LoginCaption))
+                                        {
+                                            if ((sys != null) && (sys.Version8AndHigher && ErasingSecuritySetting) && ((sys.SystemMode == WISystems.IPOMode.NORSTAR) ||
+                                            (sys.SystemMode == WISystems.IPOMode.PARTNER) || (sys.SystemMode == WISystems.IPOMode.QUICKMODE)))
+                                                login3p2Login.Text = Properties.Resources.CONFIGURATION_LOGIN_CAPTION;
+                                            else
+                                                login3p2Login.Text = LoginCaption;
+                                        }
+
+                                        string description = sys.Parent.Name;
+                                        string unitType = string.Empty;
+                                        switch (sys.Parent.SystemMode)
+                                        {
+                                            case WISystems.IPOMode.IP1000P:
+                                                unitType = Properties.Resources.SYSTEM_PRIMARY + " - ";
+                                                break;
+                                            case WISystems.IPOMode.IP1000S:
+                                                unitType = Properties.Resources.SYSTEM_SECONDARY + " - ";
+                                                break;
+                                            case WISystems.IPOMode.IP1000E:
+                                                unitType = Properties.Resources.SYSTEM_EXPANSION + " - ";
+                                                break;
+                                        }
+                                        // Example: name "Site A" in IP1000S mode with type "T"
+                                        // gives "Site A (" + SYSTEM_SECONDARY + " - T)". Other
+                                        // modes give "Site A (T)".
+                                        description = description + " (" + unitType + sys.Parent.Type + ")";
+
+                                        login3p2Login.ChangeUnitDescription(description);
+                                        if (object.ReferenceEquals(sys.Parent, sys))
+                                        {
+                                            login3p2Login.UserName = LastLogedInUser;
+                                        }
+                                        else
+                                        {
+                                            login3p2Login.UserName = sys.Parent.Password;
+                                        }
+                                    }
+                                    // In configuration locate, units in modes outside this list
+                                    // get no prompt. drResult stays None, so no case at OVER fires
+                                    // and their stored credentials are left unchanged.
+                                    if (!(IsConfigurationLocate && ((WiSys.SystemMode != WISystems.IPOMode.NORSTAR) &&
+                                        (WiSys.SystemMode != WISystems.IPOMode.QUICKMODE) &&
+                                        (WiSys.SystemMode != WISystems.IPOMode.BRANCH) &&
+                                        (WiSys.SystemMode != WISystems.IPOMode.IP1000P) &&
+                                        (WiSys.SystemMode != WISystems.IPOMode.IP1000S) &&
+                                        (WiSys.SystemMode != WISystems.IPOMode.IP1000E) &&
+                                        (WiSys.SystemMode != WISystems.IPOMode.APPSERVER))))
+                                    {
+                                        // SCN reuse: the first unit shows the dialog once and
+                                        // saves the credentials. Every later unit takes the saved
+                                        // pair with an OK result and no dialog. goto OVER skips
+                                        // the per-unit dialog setup below.
+                                        if (scnMode || this._scnSecurityDiscovery)
+                                        {
+                                            if (login3p2Login.ReuseCredential)
+                                            {
+                                                if (!bHasLoggedIn)
+                                                {
+                                                    drResult = login3p2Login.ShowDialog();
+                                                    // On a non-OK result bHasLoggedIn stays false, so
+                                                    // Cancel ends the click and Ignore skips this unit
+                                                    // at OVER.
+                                                    if (drResult != DialogResult.OK)
+                                                        goto OVER;
+                                                    userPwd = login3p2Login.Password;
+                                                    LastLogedInUser = login3p2Login.UserName;
+                                                    user = login3p2Login.UserName;
+                                                    savedUsername = login3p2Login.UserName;
+                                                    savedPassword = login3p2Login.Password;
+                                                    bHasLoggedIn = true;
+                                                    goto OVER;
+                                                }
+                                                userPwd = savedPassword;
+                                                LastLogedInUser = savedUsername;
+                                                user = savedUsername;
+                                                drResult = DialogResult.OK;
+                                                goto OVER;
+                                            }
+                                        }
+                                        // The shared dialog is reset for each unit, because a
+                                        // previous unit left its password, caption and description
+                                        // in it.
+                                        login3p2Login.ClearPassword();
+                                        login3p2Login.IsSecurityLogin = IsSecurityLocate;
+                                        if (!string.IsNullOrEmpty(LoginCaption))
+                                        {
+                                            if ((sys != null) && (sys.Version8AndHigher && ErasingSecuritySetting) && ((sys.SystemMode == WISystems.IPOMode.NORSTAR) ||
+                                            (sys.SystemMode == WISystems.IPOMode.PARTNER) || (sys.SystemMode == WISystems.IPOMode.QUICKMODE)))
+                                                login3p2Login.Text = Properties.Resources.CONFIGURATION_LOGIN_CAPTION;
+                                            else
+                                                login3p2Login.Text = LoginCaption;
+                                        }
+
+                                        string description = sys.Parent.Name;
+                                        string unitType = string.Empty;
+                                        switch (sys.Parent.SystemMode)
+                                        {
+                                            case WISystems.IPOMode.IP1000P:
+                                                unitType = Properties.Resources.SYSTEM_PRIMARY + " - ";
+                                                break;
+                                            case WISystems.IPOMode.IP1000S:
+                                                unitType = Properties.Resources.SYSTEM_SECONDARY + " - ";
+                                                break;
+                                            case WISystems.IPOMode.IP1000E:
+                                                unitType = Properties.Resources.SYSTEM_EXPANSION + " - ";
+                                                break;
+                                        }
+                                        description = description + " (" + unitType + sys.Parent.Type + ")";
+
+                                        login3p2Login.ChangeUnitDescription(description);
+                                        if (object.ReferenceEquals(sys.Parent, sys))
+                                        {
+                                            login3p2Login.UserName = LastLogedInUser;
+                                        }
+                                        else
+                                        {
+                                            login3p2Login.UserName = sys.Parent.Password;
+                                        }
+
+                                        // The reuse option is hidden on the last checked item,
+                                        // since no later item is left to reuse it.
+                                        if (i == (lvic.Count - 1))
+                                        {
+                                            login3p2Login.ShowReuseCredential = false;
+                                        }
+
+                                        #region 8.1 special case
+                                        // Default-config units in plain locate (not security,
+                                        // erase, embedded or upgrade) of the listed hardware types
+                                        // and mode/version combinations take this path. From 9.1
+                                        // the dialog is still shown and the credentials are
+                                        // written straight onto the unit. Below 9.1, fixed
+                                        // Administrator credentials are used with no dialog and
+                                        // drResult stays None.
+                                        if (WiSys.DefaultConfig &&
+                                            !IsSecurityLocate && !ErasingSecuritySetting && !IsEmbeddedLocate && !m_upgrading &&
+                                            (WiSys.Type == "IPO-UCM" || WiSys.Type == "IP 500 V2" ||
+                                            WiSys.Type == "IP 500 V3" || WiSys.Type == "IPO-Linux-PC") &&
+                                            (
+                                                (WiSys.Version81AndHigher &&
+                                                    ((WiSys.SystemMode == WISystems.IPOMode.NORSTAR && 
+                                                        (WiSys.Type == "IP 500 V2" || 
+                                                            WiSys.Type == "IP 500 V3"))
+                                                    || WiSys.SystemMode == WISystems.IPOMode.IP1000E
+                                                    || WiSys.SystemMode == WISystems.IPOMode.QUICKMODE
+                                                    || WiSys.SystemMode == WISystems.IPOMode.IP1000P
+                                                    || WiSys.SystemMode == WISystems.IPOMode.IP1000S
+                                                    || WiSys.SystemMode == WISystems.IPOMode.APPSERVER)) ||
+                                                (WiSys.Version62AndHigher
+                                                    && WiSys.SystemMode == WISystems.IPOMode.BRANCH))
+                                        ) {
+                                            if(p != null)
+                                                p(true);
+                                            if (WiSys.Version9p1AndHigher) {
+                                                drResult = login3p2Login.ShowDialog();
+                                                userPwd = login3p2Login.Password;
+                                                LastLogedInUser = login3p2Login.UserName;
+                                                user = login3p2Login.UserName;
+                                                WiSys.UserName = user;
+                                                WiSys.Password = userPwd;
+                                            }
+                                            else {
+                                                LastLogedInUser = "Administrator";
+                                                user = "Administrator";
+                                                userPwd = "Administrator";
+                                                WiSys.UserName = user;
+                                                WiSys.Password = userPwd;
+                                            }
+                                        }
+                                        else
+                                        #endregion
+                                        {
+                                            drResult = login3p2Login.ShowDialog();
+                                            userPwd = login3p2Login.Password;
+                                            LastLogedInUser = login3p2Login.UserName;
+                                            user = login3p2Login.UserName;
+                                        }
+                                    }
+                                }
+                                else if (finalPasswordForCredentialTransfer == null) {
+                                    // IP 500 V3 units use Login3p2 and keep bDontUseUsername true.
+                                    // Other units use PasswordDlg, and the flag drops to false for
+                                    // 3.2 and higher or in the upgrade and don't-show-user
+                                    // displays. The user name is stored at OVER only while the
+                                    // flag is true.
+                                    if (!(sys.Type.Equals("IP 500 V3") ||
+                                    sys.Parent.Type.Equals("IP 500 V3"))) {
+                                        if (sys.Version32AndHigher
+                                            || displaytype == WizardDisplayTypes.DisplayUpgrade
+                                            || displaytype == WizardDisplayTypes.DisplayLocateDontShowUser)
+                                            bDontUseUsername = false;
+                                    }
+
+                                    bool bSendPasswordToAll = false;
+                                    if (sys.Type.Equals("IP 500 V3") ||
+                                    sys.Parent.Type.Equals("IP 500 V3")) {
+                                        Login3p2 plogin = new Login3p2();
+                                        if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
+                                            plogin.Text = Properties.Resources.sUnitLogin;
+                                            if (ipFamilyYSoFamilyForwarding)
+                                                plogin.ShowReuseCredential = true;
+                                        }
+
+                                        plogin.ChangeUnitDescription(sys.Parent.Name + " - " +
+                                                sys.Parent.Type);
+                                        plogin.Password = sys.Parent.Password;
+
+                                        drResult = plogin.ShowDialog();
+                                        userPwd = plogin.Password;
+                                        user = plogin.UserName;
+                                        bSendPasswordToAll = plogin.ReuseCredential;
+                                    }
+                                    else {
+                                        PasswordDlg dlg = new PasswordDlg(m_dummySystem, bDontUseUsername, displaytype == WizardDisplayTypes.DisplayUpgrade);
+                                        if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
+                                            dlg.Text = Properties.Resources.sUnitLogin;
+                                            if (ipFamilyYSoFamilyForwarding)
+                                                dlg.ShowReuseCredential = true;
+                                        }
+
+                                        dlg.ChangeUnitDescription(sys.Parent.Name + " - " +
+                                                sys.Parent.Type);
+                                        dlg.Password = sys.Parent.Password;
+
+                                        drResult = dlg.ShowDialog();
+                                        userPwd = dlg.Password;
+                                        user = dlg.UserName;
+                                        bSendPasswordToAll = dlg.ReuseCredential;
+                                    }
+
+                                    // The password is kept for transfer only when the selection
+                                    // spans several parents and the user ticked reuse.
+                                    if (drResult == DialogResult.OK) {
+                                        if (ipFamilyYSoFamilyForwarding) {
+                                            if (bSendPasswordToAll)
+                                                finalPasswordForCredentialTransfer = userPwd;
+                                        }
+                                    }
+                                }
+                                // OK stores the password, and the user name when the flag allows,
+                                // on the parent, and also on the item when it is a module. Ignore
+                                // unchecks the item and its checked modules and marks them
+                                // Skipped. Cancel keeps the form open and ends the click.
+                                OVER:
+                                if (finalPasswordForCredentialTransfer == null) {
+                                    _userLoginDlgResult = drResult;
+                                    switch (drResult) {
+                                        case DialogResult.OK:
+                                            sys.Parent.Password = userPwd;
+                                            if (bDontUseUsername)
+                                                sys.Parent.UserName = user;
+                                            if (sys.Parent != sys) {
+                                                sys.Password = userPwd;
+                                                if (bDontUseUsername)
+                                                    sys.UserName = user;
+                                            }
+                                            break;
+                                        case DialogResult.Ignore:
+                                            StatusFunction(lvic[i],
+                                                    Properties.Resources.sSkipped);
+                                            SetItemCheckedState(lvic[i], false);
+                                            foreach (WISystems m in sys.Modules) {
+                                                if (m.ListItem != null && m.ListItem.Checked) {
+                                                    SetItemCheckedState(m.ListItem, false);
+                                                    StatusFunction(m.ListItem,
+                                                            Properties.Resources.sSkipped);
+                                                }
+                                            }
+                                            break;
+                                        case DialogResult.Cancel:
+                                            DialogResult = DialogResult.None;
+                                            login3p2Login = null;
+                                            m_upgrading = false;
+                                            return;
+                                    }
+                                }
+                                else {
+                                    sys.Parent.Password = finalPasswordForCredentialTransfer;
+                                    if (sys.Parent != sys) {
+                                        sys.Password = finalPasswordForCredentialTransfer;
+                                    }
+                                }
+                            } // GoAuto.Enabled false
+                            else {
+                                // In auto mode the GoAuto password is set on both the item and its
+                                // parent, with no dialog.
+                                sys.Parent.Password = GoAuto.Password;
+                                sys.Password = GoAuto.Password;
+                            }
+                        }
+                    }
+                }
+                // The checked list is read again because Ignore may have unchecked items above.
+                lvic = pbx_list.CheckedItems;
+                // Outside locate, an empty selection only shows a message. In locate, the user may
+                // switch to direct access, and otherwise the dialog is cancelled.
+                if (lvic.Count == 0) {
+                    if (displaytype != WizardDisplayTypes.DisplayLocate && displaytype != WizardDisplayTypes.DisplayLocateDontShowUser) {
+                        ShowMessageBox(this, Properties.Resources.sNoItems, MessageBoxIcon.Information);
+                    }
+                    else {
+                        if (ShowMessageBox(this, Properties.Resources.NO_IP_OFFICE_SELECTED, Properties.Resources.sEmpty, MessageBoxButtons.OKCancel, MessageBoxIcon.Question) == DialogResult.OK) {
+                            GoDirectAccess();
+                        }
+                        else {
+                            DialogResult = DialogResult.Cancel;
+                        }
+                    }
+                    m_upgrading = false;
+                    return;
+                }
+                // Controls are disabled so the click cannot be repeated while warnings are shown
+                // and the upgrade runs.
+                btnBrowse.Enabled = false;
+                btnUpgrade.Enabled = false;
+                               
+                if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
+                    btnCancel.Enabled = false;
+                }
+                
+                broadcastAddress.Enabled = false;
+                chkValidate.Enabled = false;
+                UpdateMemoryCardOptions();
+
+                List<WISystems> listSystems = new List<WISystems>();
+                // 4.0 related
+                List<WISystems> listAlias = new List<WISystems>();
+                bool bIf4 = false;  //some selected modules will change to 4.0 firmware
+                bool bIfLicense = false;    //there is at least one item that needs a software license to be upgraded
+                bool bIf10 = false;  //some selected modules will change to Release 10.0 firmware
+                string resultMsg = "";
+                string unsMsg = Properties.Resources.sUnsupportedHardwareExpansionModules + "\n";
+                bool bFoundDS16 = false;
+                bool bFoundDS30 = false;
+                bool bFoundS08 = false;
+                bool bFoundPOTS8 = false;
+                bool bFoundPOTS16 = false;
+                bool bFoundPOTS30 = false;
+                bool bUnitRelease10 = false;
+
+                // A module is unchecked and left out of listSystems only if its parent was already
+                // added to listAlias, so this depends on parents coming before their modules in
+                // the checked list. The parent itself is still upgraded.
+                foreach (ListViewItem lvi in lvic) {
+                    WISystems sys = (WISystems)lvi.Tag;
+                    // A Voicemail item under an IP 500 V3 parent is skipped entirely. The continue
+                    // also skips the offline flag and all upgrade checks below.
+                    if (Convert.ToString(sys.Type).Contains("Voicemail") == true &&
+                        (sys.Parent != null) &&
+                        (sys.Parent.Type.Equals("IP 500 V3"))) {
+                        continue;
+                    }
+                    else {
+                        if (sys.CFG != null) {
+                            if (sys.CFG.Version.StartsWith("1.99 (1"))
+                                listAlias.Add(sys);
+                        }
+                        if (!ReferenceEquals(sys.Parent, sys) &&
+                            listAlias.IndexOf(sys.Parent) != -1) {
+                            SetItemCheckedState(lvi, false);
+                        }
+                        else {
+                            listSystems.Add(sys);
+                        }
+                    }
+
+                    if (chkOffline.Visible && chkOffline.Checked)
+                        sys.Offline = true;
+
+                    // This requires a non-null CFG, and CFG.Version and Parent.Version must each
+                    // hold an integer before their first '.'. Example: "11.1 (5)" gives 11.
+                    // Non-CPU items have 2 subtracted before comparing, and the 4.0 warning fires
+                    // when the target is 4 or more while the running version is below 4.
+                    if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
+                        int iThird = Convert.ToInt32(
+                            sys.CFG.Version.Substring(0,
+                            sys.CFG.Version.IndexOf('.')));
+                        if (!sys.IsCPU)
+                            iThird = iThird - 2;
+                        int piThird = Convert.ToInt32(
+                            sys.Parent.Version.Substring(0,
+                            sys.Parent.Version.IndexOf('.')));
+
+                        if (iThird >= 4 && piThird < 4)
+                            bIf4 = true;
+
+                        if (sys.Parent.CFG != null)
+                            if (WarnCheckLicense(sys.Parent.CFG, sys.Parent))
+                                bIfLicense = true;
+
+                        // For IP 500 V2 parents below 9.1, this works out the target release.
+                        // "10.0.300 (5)" gives major 10 and minor 0. "9.1 (23)" has no second '.',
+                        // so the minor is the text before '(', which is "1 " and parses as 1.
+                        if (sys.Parent.Type.Equals("IP 500 V2") && sys.Version9p1AndHigher == false)
+                        {
+                            if ((sys.IsFile == false) || (sys.Type.StartsWith("IP 500 V2") == false)) {
+                                int UnitMajor = Convert.ToInt32(
+                                                                sys.CFG.Version.Substring(0,
+                                                                    sys.CFG.Version.IndexOf('.')));
+
+                                string UnitVersionMinorBuild = sys.CFG.Version.Substring(
+                                                                   Convert.ToString(UnitMajor).Length + 1);
+
+                                int UnitMinor = 0;
+                                if (UnitVersionMinorBuild.Contains(".")) {
+                                    UnitMinor = Convert.ToInt32(UnitVersionMinorBuild.Substring(0,
+                                   UnitVersionMinorBuild.IndexOf('.')));
+                                }
+                                else {
+                                    UnitMinor = Convert.ToInt32(UnitVersionMinorBuild.Substring(0,
+                                   UnitVersionMinorBuild.IndexOf('(')));
+
+                                }
+
+                                // Only 9.1 or any major above 9 counts, so 9.0 does not. Once set,
+                                // the flag stays true for all later items, so their modules are
+                                // scanned too.
+                                if ((UnitMajor > 9) || ((UnitMajor == 9) && (UnitMinor == 1)))
+                                    bUnitRelease10 = true;
+
+                                // Get Analogue and DS modules
+                                if (sys.ModuleCount > 0) {
+                                    if (bUnitRelease10) {
+                                        foreach (WISystems m in sys.Modules) {
+                                            if ((m.Type.Equals("ANALOG POTS8+") ||
+                                                m.Type.Equals("ANALOGUE POTS8")) &&
+                                                !bFoundPOTS8 && !m.MAC.ToUpper().Equals("FF")) {
+                                                unsMsg += "\tPhone 8\n";
+                                                bFoundPOTS8 = true;
+                                                continue;
+                                            }
+
+                                            if ((m.Type.Equals("ANALOG POTS16+") ||
+                                                m.Type.Equals("ANALOG POTS16")) &&
+                                                !bFoundPOTS16 && !m.MAC.ToUpper().Equals("FF")) {
+                                                unsMsg += "\tPhone 16\n";
+                                                bFoundPOTS16 = true;
+                                                continue;
+                                            }
+
+                                            if ((m.Type.Equals("ANALOG POTS30+") ||
+                                                m.Type.Equals("ANALOG POTS30")) &&
+                                                !bFoundPOTS30 && !m.MAC.ToUpper().Equals("FF")) {
+                                                unsMsg += "\tPhone 30\n";
+                                                bFoundPOTS30 = true;
+                                                continue;
+                                            }
+
+                                            if (m.Type.Equals("DIG DCPx16") && !bFoundDS16 && !m.MAC.ToUpper().Equals("FF")) {
+                                                unsMsg += "\tDS16\n";
+                                                bFoundDS16 = true;
+                                            }
+                                            else if (m.Type.Equals("DIG DCPx30") && !bFoundDS30 && !m.MAC.ToUpper().Equals("FF")) {
+                                                unsMsg += "\tDS30\n";
+                                                bFoundDS30 = true;
+                                            }
+                                            else if (m.Type.Equals("DIGITAL S0x8") && !bFoundS08 && !m.MAC.ToUpper().Equals("FF")) {
+                                                unsMsg += "\tSO8\n";
+                                                bFoundS08 = true;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                // The warnings run in a fixed order: hardware, 4.0, licence, then release 10.
+                // Answering No to any of them re-enables the controls and clears m_upgrading.
+                if (bUnitRelease10 && !LocateMode) {
+                    resultMsg = Properties.Resources.sUnsupportedHardware + "\n\n";
+                    if (bFoundPOTS8 || bFoundPOTS16 || bFoundPOTS30 || bFoundDS16 || bFoundDS30 || bFoundS08)
+                        resultMsg = resultMsg + unsMsg;
+                    resultMsg = resultMsg + "\n" + Properties.Resources.sUnsupportedHardwareProceedUpgrade;
+                    if (ShowMessageBox(this, resultMsg,
+                                Properties.Resources.sUpgrade, MessageBoxButtons.YesNo,
+                                MessageBoxIcon.Warning) == DialogResult.No) {
+                        broadcastAddress.Enabled = true;
+                        chkValidate.Enabled = true;
+                        chkOffline.Enabled = true;
+                        btnBrowse.Enabled = true;
+                        btnUpgrade.Enabled = true;
+                        btnCancel.Enabled = true;
+                        m_upgrading = false;
+                        UpdateMemoryCardOptions();
+                        return;
+                    }
+                }
+                if (bIf4) {
+                    if (ShowMessageBox(this, Properties.Resources.sUpgradeToFourWarning,
+                                    Properties.Resources.sUpgrade, MessageBoxButtons.YesNo,
+                                    MessageBoxIcon.Warning) == DialogResult.No) {
+                        broadcastAddress.Enabled = true;
+                        chkValidate.Enabled = true;
+                        chkOffline.Enabled = true;
+                        btnBrowse.Enabled = true;
+                        btnUpgrade.Enabled = true;
+                        btnCancel.Enabled = true;
+                        m_upgrading = false;
+                        UpdateMemoryCardOptions();
+                        return;
+                    }
+                }
+                if (bIfLicense) {
+                    if (ShowMessageBox(this, Properties.Resources.sUpgradeSoftwareLicense,
+                                    Properties.Resources.sUpgrade, MessageBoxButtons.YesNo,
+                                    MessageBoxIcon.Warning) == DialogResult.No) {
+                        broadcastAddress.Enabled = true;
+                        chkValidate.Enabled = true;
+                        chkOffline.Enabled = true;
+                        btnBrowse.Enabled = true;
+                        btnUpgrade.Enabled = true;
+                        btnCancel.Enabled = true;
+                        m_upgrading = false;
+                        UpdateMemoryCardOptions();
+                        return;
+                    }
+                }
+
+                if (bIf10) {
+                    if (ShowMessageBox(this, Properties.Resources.sUpgradeToRelease10OrHigher,
+                                    Properties.Resources.sUpgrade, MessageBoxButtons.YesNo,
+                                    MessageBoxIcon.Warning) == DialogResult.No) {
+                        broadcastAddress.Enabled = true;
+                        chkValidate.Enabled = true;
+                        chkOffline.Enabled = true;
+                        btnBrowse.Enabled = true;
+                        btnUpgrade.Enabled = true;
+                        btnCancel.Enabled = true;
+                        m_upgrading = false;
+                        UpdateMemoryCardOptions();
+                        return;
+                    }
+                }
+                   
+                //10.0           
+                m_iOpenInBusinessEdition = 0;
+                if (this.chkLaunchInBEM.Checked)
+                    m_iOpenInBusinessEdition = 1;
+                if (this.chkEnableSSLVPN.Checked)
+                    m_iOpenInBusinessEdition = 2;
+                // chkOffline is disabled only here, after every warning has been accepted.
+                btnBrowse.Enabled = false;
+                btnUpgrade.Enabled = false;
+                if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
+                    btnCancel.Enabled = false;
+                }
+                broadcastAddress.Enabled = false;
+                chkValidate.Enabled = false;
+                chkOffline.Enabled = false;
+                UpdateMemoryCardOptions();
+                // Only the upgrade display starts the worker, and it receives the filtered
+                // listSystems rather than the checked list.
+                if (DisplayType == WizardDisplayTypes.DisplayUpgrade) {
+                    marqueeTimer.Enabled = true;
+                    upgrade_worker.RunWorkerAsync(listSystems);
+                }
+                // The n callback fires only on the first locate click, and not while
+                // auto-connecting.
+                if (displaytype == WizardDisplayTypes.DisplayLocate && _InitialDiscovery && !bAutoConnecting) {
+                    _InitialDiscovery = false;
+                    if (n != null)
+                        n();
+                }
+                // This snapshot takes every list item with a non-null Tag, whether checked or not.
+                if (_discoverableIPO == null)
+                    _discoverableIPO = new List<WISystems>();
+                _discoverableIPO.Clear();
+                foreach (ListViewItem lVi in pbx_list.Items) {
+                    if (lVi.Tag != null) {
+                        _discoverableIPO.Add(lVi.Tag as WISystems);
+                    }
+                }
+                _scnRuleEngineOn = false;
+                _scnRulesObj = null;
+            }
+            else if (retCnclDiscovery == DialogResult.No) {
+                DialogResult = DialogResult.None;
+            }
+        }
+        /// <summary>
+        /// The address must parse as an IP address, or the catch returns false. Exactly one who-is
+        /// reply adds that unit. No reply falls back to a direct host query. Two or more replies
+        /// leave the list empty, so the method ends in the catch and returns false.
+        /// </summary>
+        public bool GoSilentDirectAccess(string address, string userName, string password)
+        {
+            bool bIPOFound = false;
+            try
+            {
+                this.Cursor = Cursors.WaitCursor;
+                this.pbx_list.Items.Clear();
+                BackgroundWorker tftpSendWhoIsWorker = new BackgroundWorker();
+                List<TFTPClient> listtftPClient = TFTPClient.BroadcastWhoISForAllLANS(tftpSendWhoIsWorker, address);
+
+                List<WhoIsData> listIPO = new List<WhoIsData>();
+                // Replies are read only after this fixed 2000 ms wait, so later replies are not
+                // included.
+                Thread.Sleep(2000);
+                foreach (TFTPClient tClient in listtftPClient)
+                {
+                    if (tClient.GetAnyData() > 0)
+                    {
+                        IPEndPoint ipEndPoint = (System.Net.IPEndPoint)tClient.RemoteEndPoint;
+                        WhoIsData wData = new WhoIsData(ipEndPoint.Address.ToString(), tClient.ConvertDataToString(ipEndPoint, false));
+                        listIPO.Add(wData);
+                    }
+                }
+
+                this.Cursor = Cursors.Default;
+                if (listIPO.Count == 1)
+                {
+                    this.AddLocatedSwitchesToView(listIPO);
+                    // Both the unit and its parent get the same credentials, so either lookup
+                    // finds them.
+                    WISystems dControl = this.pbx_list.Items[0].Tag as WISystems;
+                    dControl.Parent.UserName = userName;
+                    dControl.Parent.Password = password;
+                    dControl.UserName = userName;
+                    dControl.Password = password;
+                }
+                else if (listIPO.Count == 0)
+                {
+                    LocatedIPOffice IpoData = null;
+                    if (WISystems.IsSECentralAccessMode)
+                    {
+                        // SE Central mode passes the same address as both arguments.
+                        IpoData = WhoIs2.GetIPOHostDetailsForSECentral(IPAddress.Parse(address), IPAddress.Parse(address));
+                    }
+                    else
+                    {
+                        IpoData = WhoIs2.GetIPOHostDetails(IPAddress.Parse(address));
+                    }
+                    string strIpoData = string.Empty;
+                    if (IpoData != null)
+                        strIpoData = IpoData.Raw;
+                    else
+                        strIpoData = "mac=\"__\" type=\"IP 500 V2\" class=\"CPU\" icon=\"0\" ver=\"3.2 (0)\" name=\"" + address + "\" \r\nstate=\"3\"\r\n";
+                    WhoIsData wData = new WhoIsData(address, strIpoData);
+                    List<WhoIsData> listIPO_ = new List<WhoIsData>();
+                    listIPO_.Add(wData);
+                    AddLocatedSwitchesToView(listIPO_);
+                    WISystems dControl = this.pbx_list.Items[0].Tag as WISystems;
+                    dControl.Parent.UserName = userName;
+                    dControl.Parent.Password = password;
+                    dControl.UserName = userName;
+                    dControl.Password = password;
+                }
+                // The method returns true only when it reaches this point with an item to check.
+                this.pbx_list.Items[0].Checked = true;
+                bIPOFound = true;
+            }
+            catch (Exception Ex)
+            {
+                System.Diagnostics.Trace.WriteLine(Ex.Message);
+            }
+            return bIPOFound;
+        }
+    }
+}
