@@ -5,7 +5,6 @@ namespace UpgdWiz
     using System.Windows.Forms;
     using System.Windows.Forms.VisualStyles;
     using Galdevia.IPOffice.WhoIs2.Model;
-    using Galdevia.IPOffice.WhoIs2.Config;
     using System.Collections.Generic;
 
     /// <summary>

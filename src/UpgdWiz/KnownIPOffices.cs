@@ -9,8 +9,6 @@ namespace UpgdWiz
     using System.Text;
     using System.Windows.Forms;
     using Galdevia.IPOffice.WhoIs2;
-    using Galdevia.IPOffice.WhoIs2.Config;
-    using Galdevia.IPOffice.WhoIs2.Config.Models;
     using Galdevia.IPOffice.WhoIs2.Model;
     using System.Diagnostics;
     using System.Text.RegularExpressions;

@@ -4,6 +4,7 @@ namespace UpgdWiz
     using System.Threading;
     using System;
     using System.Diagnostics;
+    using System.Globalization;
     using System.IO.Ports;
     using System.Net;
     using System.Net.Sockets;
@@ -11,8 +12,6 @@ namespace UpgdWiz
     using System.Xml.Serialization;
 
     using BottomBarChild = System.Int32;
-    using Load = Galdevia.IPOffice.WhoIs2.Model.LocatedIPOffice.Load;
-    using LocType = Systems.Common.Net.UDPLocate.LocType;
 
     public partial class UpgradeWiz : System.Windows.Forms.Form
     {
@@ -63,7 +62,54 @@ namespace UpgdWiz
         /// not just one form.
         /// </summary>
         private static readonly object _object = new object();
+
+        private WizardDisplayTypes displaytype;
+        /// <summary>
+        /// The binary directory, ending with a separator: bin.cfg and the images are read there.
+        /// </summary>
+        private string m_binDirectory;
+        private bool m_upgrading = false;
+        private bool scnMode = false;
+        private bool _scnDiscovery = false;
+        private bool _scnSecurityDiscovery = false;
+        private bool _InitialDiscovery = true;
+        private bool bAutoConnecting = false;
+        private bool _scnRuleEngineOn = false;
+        private SCNRuleData _scnRulesObj = null;
+        private List<WISystems> _discoverableIPO = null;
+        private DialogResult _userLoginDlgResult = DialogResult.None;
+        private int m_iOpenInBusinessEdition = 0;
+        private Microsoft.Win32.RegistryKey m_regKey;
+        private DummyManagedCfgSystem m_dummySystem = new DummyManagedCfgSystem();
+        private TCPDiscovery m_TCPDiscovery;
+        private AutoMode GoAuto = new AutoMode();
+        private InitialInstallationRequest p;
+        private ConnectedUsingInitialDiscoveryHandler n;
+        private int sortColumn = -1;
+        private bool sortReverse = false;
         #endregion
+        #endregion
+        #region Properties
+        public WizardDisplayTypes DisplayType => displaytype;
+        /// <summary>
+        /// True in every display but the upgrade display.
+        /// </summary>
+        public bool LocateMode => displaytype != WizardDisplayTypes.DisplayUpgrade;
+        public bool IsSecurityLocate { get; set; }
+        public bool IsEmbeddedLocate { get; set; }
+        public bool IsConfigurationLocate { get; set; }
+        public bool ErasingSecuritySetting { get; set; }
+        public bool ErasingConfigurationSetting { get; set; }
+        public bool SystemShutdownMode { get; set; }
+        public bool RebootLocateMode { get; set; }
+        public bool SCNSecurityDiscoveryMode
+        {
+            get { return _scnSecurityDiscovery; }
+            set { _scnSecurityDiscovery = value; }
+        }
+        public string LoginCaption { get; set; }
+        public string LastLogedInUser { get; set; }
+        public static CultureInfo CultureToUse { get; set; } = CultureInfo.CurrentUICulture;
         #endregion
         #region Private/Protected Types
         /// <summary>

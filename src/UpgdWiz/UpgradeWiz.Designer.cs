@@ -9,11 +9,26 @@ namespace UpgdWiz
     using System.Net.Sockets;
     using System.Windows.Forms;
     using System.Xml.Serialization;
-    using Load = Galdevia.IPOffice.WhoIs2.Model.LocatedIPOffice.Load;
-    using LocType = Systems.Common.Net.UDPLocate.LocType;
 
     public partial class UpgradeWiz : System.Windows.Forms.Form
     {
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private System.ComponentModel.IContainer components = null;
+
+        /// <summary>
+        /// Clean up any resources being used.
+        /// </summary>
+        /// <param name="disposing">true if managed resources should be disposed; otherwise, false.</param>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
 
         private void InitializeComponent()
         {
@@ -454,5 +469,55 @@ namespace UpgdWiz
             this.ResumeLayout(false);
 
         }
+
+        private System.Windows.Forms.Label statusLabel;
+        private System.Windows.Forms.ComboBox broadcastAddress;
+        private System.Windows.Forms.Button btnCancel;
+        private System.Windows.Forms.Button btnUpgrade;
+        private System.Windows.Forms.CheckBox chkValidate;
+        private System.Windows.Forms.Label label4;
+        private System.Windows.Forms.ContextMenuStrip contextMenuStrip;
+        private System.Windows.Forms.ToolStripMenuItem toolStripSelectDirectory;
+        private System.Windows.Forms.ToolStripMenuItem toolStripRefresh;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
+        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemSelectAll;
+        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemSelectNone;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
+        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemSelectPBXandEXPs;
+        private System.Windows.Forms.ToolStripMenuItem toolStripMenuItemDeselectPBXandEXPs;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
+        private System.Windows.Forms.ToolStripMenuItem toolStripUpgrade;
+        private System.Windows.Forms.Button btnBrowse;
+        private System.ComponentModel.BackgroundWorker whois_worker;
+        private System.Windows.Forms.Timer whoisTimer;
+        private System.ComponentModel.BackgroundWorker upgrade_worker;
+        private System.Windows.Forms.Timer marqueeTimer;
+        private System.IO.FileSystemWatcher fsWatcherBinDirectory;
+        private System.Windows.Forms.Label lblTCPDiscovery;
+        private System.Windows.Forms.ProgressBar TCPDiscoveryProgress;
+        private System.Windows.Forms.Button btnKnownUnits;
+        private System.Windows.Forms.CheckBox chkOffline;
+        private System.Windows.Forms.CheckBox chkBackup;
+        private System.Windows.Forms.CheckBox chkUpload;
+        private System.Windows.Forms.CheckBox chkIPPhoneRestart;
+        private System.Windows.Forms.CheckBox chkLaunchInBEM;
+        private System.Windows.Forms.CheckBox chkEnableSSLVPN;
+        private System.Windows.Forms.TableLayoutPanel TLPMain;
+        private UpgdWiz.ListViewEX pbx_list;
+        private System.Windows.Forms.ColumnHeader chName;
+        private System.Windows.Forms.ColumnHeader chIPAddress;
+        private System.Windows.Forms.ColumnHeader chType;
+        private System.Windows.Forms.ColumnHeader chVersion;
+        private System.Windows.Forms.ColumnHeader chLicensedVer;
+        private System.Windows.Forms.ColumnHeader chRequiredLicense;
+        private System.Windows.Forms.ColumnHeader chAvailable;
+        private System.Windows.Forms.ColumnHeader chStatus;
+        private System.Windows.Forms.ColumnHeader chProgress;
+        private System.Windows.Forms.ColumnHeader chMode;
+        private System.Windows.Forms.TableLayoutPanel TLPBottomControls;
+        private System.Windows.Forms.TableLayoutPanel TLPCheckBoxesLeft;
+        private System.Windows.Forms.TableLayoutPanel TLPCheckBoxesRight;
+        private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
+        private System.Windows.Forms.TextBox tbHostName;
     }
 }

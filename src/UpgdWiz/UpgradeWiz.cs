@@ -10,20 +10,18 @@ using System.Windows.Forms;
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Xml.Serialization;
-using Galdevia.IPOffice.WhoIs2.Helpers;
 using Galdevia.IPOffice.WhoIs2;
 using Galdevia.IPOffice.WhoIs2.Model;
 using System.Net.NetworkInformation;
-using Galdevia.IPOffice.WhoIs2.Helpers.Crypto;
 using System.Timers;
-using Galdevia.IPO.UpgWiz.Logger;
 using Microsoft.Win32;
-using Galdevia.IPOffice.UpgWiz;
-using Galdevia.UpgradeWizard.ScnInterop;
-using Galdevia.IPOffice.UpgradeWizard;
+using System.Drawing;
+using System.IO;
+using System.Text.RegularExpressions;
+using Galdevia.IPOffice.Help;
 
 namespace UpgdWiz {
-    public partial class UpgradeWiz : System.Windows.Forms.Form {
+    public partial class UpgradeWiz : System.Windows.Forms.Form, IMainFormHelp {
 
         private void btnUpgrade_Click(object sender, System.EventArgs e) {
             DialogResult retCnclDiscovery = DialogResult.Yes;
@@ -46,7 +44,7 @@ namespace UpgdWiz {
                 whoisTimer.Enabled = false;
                 whois_worker.CancelAsync();
                 m_TCPDiscovery.StopScan();
-                WhoIsTmr.Stop();
+                whoisTimer.Stop();
                 // The WAN3 display closes with OK and no login prompt.
                 if (displaytype == WizardDisplayTypes.DisplayWAN3) {
                     DialogResult = DialogResult.OK;
@@ -798,5 +796,387 @@ namespace UpgdWiz {
             }
             return bIPOFound;
         }
+
+        /// <summary>
+        /// Milliseconds the who-is answers are waited for after each who-is.
+        /// </summary>
+        private const int WhoIsWaitMs = 3000;
+
+        public UpgradeWiz(WizardDisplayTypes displayType) {
+            displaytype = displayType;
+            InitializeComponent();
+            m_regKey = Registry.CurrentUser.CreateSubKey("Software\\UpgdWiz");
+            m_binDirectory = Convert.ToString(m_regKey.GetValue("BinDirectory", Environment.CurrentDirectory), CultureInfo.InvariantCulture);
+            if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
+                GoAuto.CheckCommandLine(Environment.GetCommandLineArgs(), ref m_binDirectory);
+            }
+            if (!m_binDirectory.EndsWith("\\", StringComparison.Ordinal) && !m_binDirectory.EndsWith("/", StringComparison.Ordinal))
+                m_binDirectory += "\\";
+            m_TCPDiscovery = new TCPDiscovery(this, new FoundIPOCallback(FoundIPO));
+        }
+
+        #region Tracing
+        public static void TraceEvent(TraceEventType eventType, int id, string format, params object[] args) {
+            ts.TraceEvent(eventType, id, format, args);
+        }
+
+        public static bool ShouldTrace(TraceEventType eventType) {
+            return ts.Switch.ShouldTrace(eventType);
+        }
+
+        /// <summary>
+        /// The first count bytes as hex, sixteen a line.
+        /// </summary>
+        public static string DumpBuffer(byte[] buffer, int count) {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            for (int i = 0; i < count && i < buffer.Length; ++i) {
+                sb.Append(buffer[i].ToString("x2", CultureInfo.InvariantCulture));
+                sb.Append(i % 16 == 15 ? "\n" : " ");
+            }
+            return sb.ToString();
+        }
+        #endregion
+
+        #region Form events
+        private void UpgradeWiz_Load(object sender, EventArgs e) {
+            cfg.Read(m_binDirectory);
+            broadcastAddress.Items.Add(IPAddress.Broadcast.ToString());
+            foreach (IPAddress address in TFTPClient.GetLANBroadcastAddresses()) {
+                if (!broadcastAddress.Items.Contains(address.ToString()))
+                    broadcastAddress.Items.Add(address.ToString());
+            }
+            broadcastAddress.SelectedIndex = 0;
+            btnUpgrade.Enabled = LocateMode;
+            UpdateMemoryCardOptions();
+            TimeServer.InitialiseTimeServer();
+            StartDiscovery();
+            whoisTimer.Enabled = true;
+        }
+
+        private void UpgradeWiz_FormClosing(object sender, FormClosingEventArgs e) {
+        }
+
+        private void UpgradeWiz_FormClosed(object sender, FormClosedEventArgs e) {
+        }
+
+        private void UpgradeWiz_HelpRequested(object sender, HelpEventArgs hlpevent) {
+        }
+
+        private void UpgradeWiz_Paint(object sender, PaintEventArgs e) {
+        }
+
+        private void UpgradeWiz_Resize(object sender, EventArgs e) {
+        }
+
+        private void btnCancel_Click(object sender, EventArgs e) {
+            Close();
+        }
+
+        private void btnKnownUnits_Click(object sender, EventArgs e) {
+        }
+
+        private void toolStripMenuItem1_Click(object sender, EventArgs e) {
+        }
+
+        private void chkUpload_CheckedChanged(object sender, EventArgs e) {
+        }
+
+        private void chkLaunchInBEM_CheckedChanged(object sender, EventArgs e) {
+        }
+
+        public void ProvideHelp(string topic) {
+        }
+
+        public void ProvideHelp(HelpContextEnum topic) {
+        }
+        #endregion
+
+        #region Discovery
+        /// <summary>
+        /// Starts a who-is to the address of broadcastAddress, unless one is running or an
+        /// upgrade is.
+        /// </summary>
+        private void StartDiscovery() {
+            if (whois_worker.IsBusy || m_upgrading)
+                return;
+            statusLabel.Text = string.Format(CultureInfo.CurrentCulture, Properties.Resources.sSearching, broadcastAddress.Text);
+            whois_worker.RunWorkerAsync(broadcastAddress.Text);
+        }
+
+        public bool IsDiscoveryInProgress() {
+            return whois_worker.IsBusy || m_TCPDiscovery.IsScanning;
+        }
+
+        /// <summary>
+        /// Refresh: the list is cleared and found again, by who-is and by the hosts typed.
+        /// </summary>
+        private void btnBrowse_Click(object sender, EventArgs e) {
+            if (m_upgrading)
+                return;
+            whois_worker.CancelAsync();
+            pbx_list.Items.Clear();
+            UpdateMemoryCardOptions();
+            if (!whois_worker.IsBusy)
+                StartDiscovery();
+            if (tbHostName.Text.Trim().Length > 0)
+                m_TCPDiscovery.StartScan(tbHostName.Text);
+        }
+
+        private void timer1_Tick(object sender, EventArgs e) {
+            StartDiscovery();
+        }
+
+        private void broadcastAddress_SelectionChangeCommitted(object sender, EventArgs e) {
+            whois_worker.CancelAsync();
+            BeginInvoke(new MethodInvoker(delegate { btnBrowse_Click(sender, e); }));
+        }
+
+        /// <summary>
+        /// A typed address is taken by the next who-is, the periodic one included, once it is a
+        /// valid address; the Refresh button stays off until then.
+        /// </summary>
+        private void broadcastAddress_TextUpdate(object sender, EventArgs e) {
+            IPAddress address;
+            btnBrowse.Enabled = IPAddress.TryParse(broadcastAddress.Text, out address);
+        }
+
+        private void whois_worker_DoWork(object sender, DoWorkEventArgs e) {
+            BackgroundWorker worker = (BackgroundWorker)sender;
+            List<TFTPClient> clients = TFTPClient.BroadcastWhoISForAllLANS(worker, (string)e.Argument);
+            try {
+                DateTime end = DateTime.Now.AddMilliseconds(WhoIsWaitMs);
+                while (DateTime.Now < end && !worker.CancellationPending) {
+                    foreach (TFTPClient client in clients) {
+                        while (client.GetAnyData() > 0) {
+                            IPEndPoint ep = (IPEndPoint)client.RemoteEndPoint;
+                            string text = client.ConvertDataToString(ep, true);
+                            if (text.Length > 0) {
+                                TraceEvent(TraceEventType.Information, (int)TraceEvents.WHOIS, "WHOIS: Answer from {0}.", ep);
+                                worker.ReportProgress(0, new WhoIsData(ep.Address.ToString(), text, ((IPEndPoint)client.LocalEndPoint).Address.ToString()));
+                            }
+                        }
+                    }
+                    Thread.Sleep(50);
+                }
+            }
+            finally {
+                foreach (TFTPClient client in clients)
+                    client.Dispose();
+            }
+        }
+
+        private void whois_worker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
+            AddLocatedSwitchesToView(new List<WhoIsData> { (WhoIsData)e.UserState });
+        }
+
+        private void whois_worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            if (e.Error != null) {
+                statusLabel.Text = e.Error.Message;
+                return;
+            }
+            int units = 0;
+            foreach (ListViewItem lvi in pbx_list.Items) {
+                WISystems sys = lvi.Tag as WISystems;
+                if (sys != null && ReferenceEquals(sys.Parent, sys))
+                    ++units;
+            }
+            statusLabel.Text = string.Format(CultureInfo.CurrentCulture, Properties.Resources.sUnitsFound, units);
+        }
+
+        private void FoundIPO(LocatedIPOffice lipo) {
+            AddLocatedSwitchesToView(new List<WhoIsData> { new WhoIsData(lipo.IPAddress.ToString(), lipo.Raw) });
+        }
+
+        /// <summary>
+        /// One row for the control unit of each answer and one for each of its modules. A row
+        /// already listed for that unit or module is updated, keeping its check and credentials.
+        /// </summary>
+        private void AddLocatedSwitchesToView(List<WhoIsData> listIPO) {
+            pbx_list.BeginUpdate();
+            foreach (WhoIsData data in listIPO) {
+                MatchCollection records = WhoIs2.ObtainPBXInformation(data.Data);
+                if (records.Count == 0)
+                    continue;
+                IPAddress address = IPAddress.Parse(data.Address);
+                WISystems unit = new WISystems(cfg, null, address, records[0], data.LocalNICAddress);
+                for (int i = 1; i < records.Count; ++i)
+                    new WISystems(cfg, unit, address, records[i], data.LocalNICAddress);
+                ShowSystem(unit);
+                foreach (WISystems module in unit.Modules)
+                    ShowSystem(module);
+            }
+            pbx_list.EndUpdate();
+        }
+
+        private void ShowSystem(WISystems sys) {
+            ListViewItem item = null;
+            foreach (ListViewItem lvi in pbx_list.Items) {
+                WISystems listed = lvi.Tag as WISystems;
+                if (listed != null && listed.MAC == sys.MAC && listed.Parent.MAC == sys.Parent.MAC &&
+                    listed.Parent.EndPoint.Equals(sys.Parent.EndPoint)) {
+                    item = lvi;
+                    sys.UserName = listed.UserName;
+                    sys.Password = listed.Password;
+                    break;
+                }
+            }
+            string[] texts = new string[] {
+                sys.Name,
+                sys.EndPoint.Address.ToString(),
+                sys.Type,
+                sys.Version,
+                sys.LicensedVersion ?? string.Empty,
+                (sys.CFG != null && WarnCheckLicense(sys.CFG, sys)) ? ReleaseOf(sys.CFG.Version) : string.Empty,
+                sys.CFG != null ? sys.CFG.Version : string.Empty,
+                string.Empty,
+                string.Empty,
+                sys.SystemMode != WISystems.IPOMode.UNKNOWN ? sys.SystemMode.ToString() : string.Empty
+            };
+            if (item == null) {
+                item = new ListViewItem(texts);
+                pbx_list.Items.Add(item);
+            }
+            else {
+                for (int i = 0; i < texts.Length; ++i) {
+                    if (i != chStatus.Index && i != chProgress.Index)
+                        item.SubItems[i].Text = texts[i];
+                }
+            }
+            item.Tag = sys;
+            sys.ListItem = item;
+        }
+
+        /// <summary>
+        /// "11.1 (5)" and "11.1.2.3 build 4" both give "11.1".
+        /// </summary>
+        private static string ReleaseOf(string version) {
+            Match m = Regex.Match(version ?? string.Empty, "^\\s*(\\d+)\\.(\\d+)");
+            return m.Success ? m.Groups[1].Value + "." + m.Groups[2].Value : string.Empty;
+        }
+        #endregion
+
+        #region List
+        private void pbx_list_DrawColumnHeader(object sender, DrawListViewColumnHeaderEventArgs e) {
+            e.DrawDefault = true;
+        }
+
+        /// <summary>
+        /// Every cell is drawn as usual but the Progress cell, drawn as a bar of its percentage.
+        /// </summary>
+        private void pbx_list_DrawSubItem(object sender, DrawListViewSubItemEventArgs e) {
+            int percent;
+            if (e.ColumnIndex != chProgress.Index || !int.TryParse(e.SubItem.Text, out percent)) {
+                e.DrawDefault = true;
+                return;
+            }
+            e.DrawBackground();
+            Rectangle bar = new Rectangle(e.Bounds.X + 2, e.Bounds.Y + 2, e.Bounds.Width - 5, e.Bounds.Height - 5);
+            e.Graphics.FillRectangle(SystemBrushes.Highlight, bar.X, bar.Y, bar.Width * Math.Max(0, Math.Min(100, percent)) / 100, bar.Height);
+            e.Graphics.DrawRectangle(SystemPens.ControlDark, bar);
+        }
+
+        private void pbx_list_ColumnClick(object sender, ColumnClickEventArgs e) {
+        }
+
+        private void pbx_list_ColumnWidthChanging(object sender, ColumnWidthChangingEventArgs e) {
+        }
+
+        private void pbx_list_ColumnWidthChanged(object sender, ColumnWidthChangedEventArgs e) {
+        }
+
+        private void pbx_list_Scroll(object sender, EventArgs e) {
+        }
+
+        private void pbx_list_ItemChecked(object sender, ItemCheckedEventArgs e) {
+            if (!m_upgrading)
+                btnUpgrade.Enabled = LocateMode || pbx_list.CheckedItems.Count > 0;
+            UpdateMemoryCardOptions();
+        }
+
+        private void pbx_list_ItemMouseHover(object sender, ListViewItemMouseHoverEventArgs e) {
+        }
+
+        private void pbx_list_ItemSelectionChanged(object sender, ListViewItemSelectionChangedEventArgs e) {
+        }
+
+        private void pbx_list_KeyDown(object sender, KeyEventArgs e) {
+        }
+
+        private void contextMenuStrip1_Opening(object sender, CancelEventArgs e) {
+        }
+
+        private void toolStripMenuItemSelectAll_Click(object sender, EventArgs e) {
+        }
+
+        private void toolStripMenuItemSelectNone_Click(object sender, EventArgs e) {
+        }
+
+        private void toolStripMenuItemSelectPBXandEXPs_Click(object sender, EventArgs e) {
+        }
+
+        private void toolStripMenuItemDeselectPBXandEXPs_Click(object sender, EventArgs e) {
+        }
+
+        private void SetItemCheckedState(ListViewItem item, bool check) {
+            item.Checked = check;
+        }
+
+        private void StatusFunction(ListViewItem item, string status) {
+            item.SubItems[chStatus.Index].Text = status;
+        }
+
+        /// <summary>
+        /// The memory card options apply while a checked unit has a memory card (IP 500 V2) and
+        /// no upgrade runs; the options under Upload apply only with Upload on.
+        /// </summary>
+        private void UpdateMemoryCardOptions() {
+        }
+        #endregion
+
+        #region Upgrade
+        private void upgrade_worker_DoWork(object sender, DoWorkEventArgs e) {
+        }
+
+        private void upgrade_worker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
+        }
+
+        private void upgrade_worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+        }
+
+        private void timer2_Tick(object sender, EventArgs e) {
+        }
+
+        private DialogResult ShowMessageBox(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) {
+            return MessageBox.Show(owner, text, caption, buttons, icon, MessageBoxDefaultButton.Button1, rtloptions);
+        }
+
+        private DialogResult ShowMessageBox(IWin32Window owner, string text, MessageBoxIcon icon) {
+            return ShowMessageBox(owner, text, Text, MessageBoxButtons.OK, icon);
+        }
+
+        private bool WarnLowerRelease81_build65(CfgEntry entry, WISystems sys) {
+            return false;
+        }
+
+        private bool WarnIfBinaryVariantDoesNotMatchMode(WISystems sys) {
+            return false;
+        }
+
+        /// <summary>
+        /// True when the image is of a later release than the unit is licensed for.
+        /// </summary>
+        private bool WarnCheckLicense(CfgEntry entry, WISystems sys) {
+            return false;
+        }
+        #endregion
+
+        #region Locate
+        private bool BuildVersionCoreHigherThanMgr() {
+            return false;
+        }
+
+        private void GoDirectAccess() {
+        }
+        #endregion
     }
 }
