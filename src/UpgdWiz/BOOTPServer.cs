@@ -434,7 +434,7 @@ namespace UpgdWiz
                                                 bytes[109 + i] = (byte)mac[i];
 
                                             for (int i = lindex + 1; i < bp.Filename.Length; i++)
-                                                bytes[121 + i] = (byte)bp.Filename[i];
+                                                bytes[121 + i - lindex - 1] = (byte)bp.Filename[i];
                                         }
                                         else
                                         {

@@ -113,7 +113,7 @@ namespace UpgdWiz
             // Fields are separated by commas and may be quoted, and every group may be empty, so
             // almost any line matches. Description and hyperlink are captured but not stored. The
             // reboot timeout takes digits only.
-            Match m = Regex.Match(line, "\\s*\"?(?<type>[^\",]*)\"?,?\\s*\"?(?<version>[^\",]*)\"?,?\\s*\"?(?<file>[^\",]*)\"?,?\\s*\"?(?<description>[^\",]*),?\\s*\"?(?<hyperlink>\\w*:?/?/?[^/]*[^\",]*)\"?,?\\s*\"?(?<rebootto>\\d*)\"?");
+            Match m = Regex.Match(line, "\\s*\"?(?<type>[^\",]*)\"?,?\\s*\"?(?<version>[^\",]*)\"?,?\\s*\"?(?<file>[^\",]*)\"?,?\\s*\"?(?<description>[^\",]*)\"?,?\\s*\"?(?<hyperlink>\\w*:?/?/?[^/\",]*[^\",]*)\"?,?\\s*\"?(?<rebootto>\\d*)\"?");
             if (m.Success)
             {
                 type    = m.Groups["type"].Value;

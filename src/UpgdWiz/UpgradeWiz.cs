@@ -849,14 +849,30 @@ namespace UpgdWiz {
             btnUpgrade.Enabled = LocateMode;
             UpdateMemoryCardOptions();
             TimeServer.InitialiseTimeServer();
+            if (displaytype == WizardDisplayTypes.DisplayUpgrade && BOOTPServer.InitialiseBOOTPServer(m_dummySystem))
+                BOOTPServer.Server.AddProgressChangedEventHandler(bootp_ProgressChanged);
             StartDiscovery();
             whoisTimer.Enabled = true;
         }
 
+        /// <summary>
+        /// The window stays while an upgrade runs; otherwise discovery stops.
+        /// </summary>
         private void UpgradeWiz_FormClosing(object sender, FormClosingEventArgs e) {
+            if (upgrade_worker.IsBusy) {
+                e.Cancel = true;
+                return;
+            }
+            whoisTimer.Enabled = false;
+            whois_worker.CancelAsync();
+            m_TCPDiscovery.StopScan();
         }
 
         private void UpgradeWiz_FormClosed(object sender, FormClosedEventArgs e) {
+            if (BOOTPServer.Server != null)
+                BOOTPServer.Server.RemoveProgressChangedEventHandler(bootp_ProgressChanged);
+            BOOTPServer.TerminateBOOTPServer();
+            TimeServer.TerminateTimeServer();
         }
 
         private void UpgradeWiz_HelpRequested(object sender, HelpEventArgs hlpevent) {
@@ -868,7 +884,15 @@ namespace UpgdWiz {
         private void UpgradeWiz_Resize(object sender, EventArgs e) {
         }
 
+        /// <summary>
+        /// Cancels a running upgrade, else closes the window.
+        /// </summary>
         private void btnCancel_Click(object sender, EventArgs e) {
+            if (upgrade_worker.IsBusy) {
+                upgrade_worker.CancelAsync();
+                DialogResult = DialogResult.None;
+                return;
+            }
             Close();
         }
 
@@ -1134,19 +1158,171 @@ namespace UpgdWiz {
         #endregion
 
         #region Upgrade
+        /// <summary>
+        /// Upgrades each system of the list in turn: validate, back up, transfer, wait for the
+        /// restart and its BOOTP request, then confirm the new version by who-is. Each step is
+        /// reported as an UpgradeStatus, the progress of a step as its WISystems.
+        /// </summary>
         private void upgrade_worker_DoWork(object sender, DoWorkEventArgs e) {
+            BackgroundWorker bw = (BackgroundWorker)sender;
+            Thread.CurrentThread.CurrentUICulture = CultureToUse;
+            foreach (WISystems sys in (List<WISystems>)e.Argument) {
+                if (bw.CancellationPending) {
+                    bw.ReportProgress(0, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.Cancelled));
+                    continue;
+                }
+                UpgradeStatus.UpgradeState result = UpgradeSystem(bw, sys);
+                bw.ReportProgress(result == UpgradeStatus.UpgradeState.Successful ? 100 : 0, new UpgradeStatus(sys, result));
+                TraceEvent(TraceEventType.Information, (int)TraceEvents.UPGRADE, "UPGRADE: {0} ({1}): {2}.", sys.Name, sys.EndPoint.Address, result);
+            }
+        }
+
+        private UpgradeStatus.UpgradeState UpgradeSystem(BackgroundWorker bw, WISystems sys) {
+            if (sys.CFG == null || !File.Exists(m_binDirectory + sys.CFG.Filename))
+                return UpgradeStatus.UpgradeState.Failed;
+            Dictionary<string, string> login = new Dictionary<string, string>();
+            login["user"] = sys.UserName ?? sys.Parent.UserName ?? string.Empty;
+            login["pass"] = sys.Password ?? sys.Parent.Password ?? string.Empty;
+            IPAddress local = sys.LocalNICAddress == null ? IPAddress.Any : IPAddress.Parse(sys.LocalNICAddress);
+            using (TFTPClient client = new TFTPClient(local)) {
+                if (chkValidate.Checked) {
+                    bw.ReportProgress(0, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.Checking));
+                    if (client.ReadFile(sys.EndPoint, "validate", login) == null)
+                        return client.ErrorCode == TFTPClient.AccessViolation ? UpgradeStatus.UpgradeState.InvalidPassword : UpgradeStatus.UpgradeState.Failed;
+                }
+                if (chkBackup.Checked) {
+                    bw.ReportProgress(0, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.BackingUp));
+                    byte[] backup = client.ReadFile(sys.EndPoint, "backup", login);
+                    if (backup == null)
+                        return client.ErrorCode == TFTPClient.AccessViolation ? UpgradeStatus.UpgradeState.InvalidPassword : UpgradeStatus.UpgradeState.BackupFailed;
+                    Directory.CreateDirectory(m_binDirectory + "backup");
+                    File.WriteAllBytes(m_binDirectory + "backup\\" + sys.Name + "_" + sys.MAC + ".cfg", backup);
+                    bw.ReportProgress(0, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.BackedUp));
+                }
+                byte[] image = File.ReadAllBytes(m_binDirectory + sys.CFG.Filename);
+                Dictionary<string, string> options = new Dictionary<string, string>(login);
+                options["tsize"] = image.Length.ToString(CultureInfo.InvariantCulture);
+                options["offline"] = sys.Offline ? "1" : "0";
+                options["upload"] = chkUpload.Checked ? "1" : "0";
+                options["phonerestart"] = chkIPPhoneRestart.Checked ? "1" : "0";
+                options["edition"] = m_iOpenInBusinessEdition.ToString(CultureInfo.InvariantCulture);
+                bw.ReportProgress(0, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.Transferring));
+                if (!client.WriteFile(sys.EndPoint, sys.CFG.Filename, image, options, percent => bw.ReportProgress(percent, sys))) {
+                    if (client.ErrorCode == TFTPClient.AccessViolation)
+                        return UpgradeStatus.UpgradeState.InvalidPassword;
+                    if (client.ErrorCode == (int)UpgradeResultValue.IP500V2_INSUFFICIENT_MEMORY)
+                        return UpgradeStatus.UpgradeState.InsufficientMemory;
+                    return UpgradeStatus.UpgradeState.TransferFailed;
+                }
+            }
+            bw.ReportProgress(100, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.Transferred));
+            bw.ReportProgress(0, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.Rebooting));
+            if (BOOTPServer.Server != null) {
+                BOOTPServer.Server.AddUpgradingSystemToList(sys);
+                bw.ReportProgress(0, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.Waiting));
+                if (!BOOTPServer.Server.WaitForBOOTPRequest(bw, sys))
+                    return bw.CancellationPending ? UpgradeStatus.UpgradeState.Cancelled : UpgradeStatus.UpgradeState.Failed;
+            }
+            bw.ReportProgress(0, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.Checking));
+            return ConfirmVersion(bw, sys) ? UpgradeStatus.UpgradeState.Successful : UpgradeStatus.UpgradeState.Failed;
+        }
+
+        /// <summary>
+        /// Asks the unit its who-is until the system answers with the image's version, for at most
+        /// the reboot time of bin.cfg. Each answer is handed to the list.
+        /// </summary>
+        private bool ConfirmVersion(BackgroundWorker bw, WISystems sys) {
+            DateTime end = DateTime.Now.AddMilliseconds(sys.CFG.Timeout);
+            while (DateTime.Now < end && !bw.CancellationPending) {
+                List<TFTPClient> clients = TFTPClient.BroadcastWhoISForAllLANS(bw, sys.Parent.EndPoint.Address.ToString());
+                Thread.Sleep(1000);
+                foreach (TFTPClient client in clients) {
+                    while (client.GetAnyData() > 0) {
+                        IPEndPoint ep = (IPEndPoint)client.RemoteEndPoint;
+                        string text = client.ConvertDataToString(ep, true);
+                        bw.ReportProgress(0, new WhoIsData(ep.Address.ToString(), text, ((IPEndPoint)client.LocalEndPoint).Address.ToString()));
+                        foreach (Match record in WhoIs2.ObtainPBXInformation(text)) {
+                            WISystems answer = new WISystems(null, null, ep.Address, record, null);
+                            if (answer.MAC == sys.MAC && answer.Version == sys.CFG.Version) {
+                                clients.ForEach(c => c.Dispose());
+                                bw.ReportProgress(100, new UpgradeStatus(sys, UpgradeStatus.UpgradeState.Upgraded));
+                                return true;
+                            }
+                        }
+                    }
+                }
+                clients.ForEach(c => c.Dispose());
+            }
+            return false;
         }
 
         private void upgrade_worker_ProgressChanged(object sender, ProgressChangedEventArgs e) {
+            WhoIsData answer = e.UserState as WhoIsData;
+            if (answer != null) {
+                AddLocatedSwitchesToView(new List<WhoIsData> { answer });
+                return;
+            }
+            UpgradeStatus status = e.UserState as UpgradeStatus;
+            WISystems sys = status != null ? status.PBX : (WISystems)e.UserState;
+            if (sys.ListItem == null)
+                return;
+            sys.ListItem.SubItems[chProgress.Index].Text = e.ProgressPercentage.ToString(CultureInfo.InvariantCulture);
+            if (status != null) {
+                string text = Properties.Resources.ResourceManager.GetString("s" + status.State, CultureToUse);
+                StatusFunction(sys.ListItem, text ?? status.State.ToString());
+            }
         }
 
         private void upgrade_worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            marqueeTimer.Enabled = false;
+            if (e.Error != null)
+                statusLabel.Text = e.Error.Message;
+            m_upgrading = false;
+            broadcastAddress.Enabled = true;
+            chkValidate.Enabled = true;
+            chkOffline.Enabled = true;
+            btnBrowse.Enabled = true;
+            btnCancel.Enabled = true;
+            btnUpgrade.Enabled = LocateMode || pbx_list.CheckedItems.Count > 0;
+            UpdateMemoryCardOptions();
         }
 
+        /// <summary>
+        /// Moves the bar of each row that waits with no measure of its own (Rebooting, Checking).
+        /// </summary>
         private void timer2_Tick(object sender, EventArgs e) {
+            foreach (ListViewItem lvi in pbx_list.Items) {
+                string status = lvi.SubItems[chStatus.Index].Text;
+                if (status == Properties.Resources.sRebooting || status == Properties.Resources.sChecking) {
+                    int percent;
+                    int.TryParse(lvi.SubItems[chProgress.Index].Text, out percent);
+                    lvi.SubItems[chProgress.Index].Text = ((percent + 10) % 110).ToString(CultureInfo.InvariantCulture);
+                }
+            }
         }
 
+        private void bootp_ProgressChanged(object sender, ProgressChangedEventArgs e) {
+            statusLabel.Text = e.UserState as string;
+        }
+
+        /// <summary>
+        /// In auto mode no dialog shows: the message is traced and its first button answers.
+        /// </summary>
         private DialogResult ShowMessageBox(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) {
+            if (GoAuto.Enabled) {
+                TraceEvent(TraceEventType.Warning, (int)TraceEvents.AUTOMODE, "AUTO: {0} {1}", caption, text);
+                switch (buttons) {
+                    case MessageBoxButtons.YesNo:
+                    case MessageBoxButtons.YesNoCancel:
+                        return DialogResult.Yes;
+                    case MessageBoxButtons.RetryCancel:
+                        return DialogResult.Retry;
+                    case MessageBoxButtons.AbortRetryIgnore:
+                        return DialogResult.Abort;
+                    default:
+                        return DialogResult.OK;
+                }
+            }
             return MessageBox.Show(owner, text, caption, buttons, icon, MessageBoxDefaultButton.Button1, rtloptions);
         }
 
@@ -1154,19 +1330,53 @@ namespace UpgdWiz {
             return ShowMessageBox(owner, text, Text, MessageBoxButtons.OK, icon);
         }
 
-        private bool WarnLowerRelease81_build65(CfgEntry entry, WISystems sys) {
-            return false;
+        /// <summary>
+        /// The first two numbers of a version and the build in brackets: "8.1 (65)" gives 8, 1 and
+        /// 65; a version with no brackets has build 0.
+        /// </summary>
+        private static int[] VersionParts(string version) {
+            Match m = Regex.Match(version ?? string.Empty, "^\\s*(\\d+)\\.(\\d+)[^(]*(?:\\((\\d+)\\))?");
+            if (!m.Success)
+                return new int[] { 0, 0, 0 };
+            return new int[] { int.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture), int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture),
+                m.Groups[3].Success ? int.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture) : 0 };
         }
 
-        private bool WarnIfBinaryVariantDoesNotMatchMode(WISystems sys) {
-            return false;
+        private static int CompareVersions(int[] a, int[] b) {
+            for (int i = 0; i < 3; ++i) {
+                if (a[i] != b[i])
+                    return a[i].CompareTo(b[i]);
+            }
+            return 0;
         }
 
         /// <summary>
-        /// True when the image is of a later release than the unit is licensed for.
+        /// True when the unit runs a release below 8.1 (65) and the image is of a later one: such a
+        /// unit goes to 8.1 (65) first.
+        /// </summary>
+        private bool WarnLowerRelease81_build65(CfgEntry entry, WISystems sys) {
+            int[] release81 = new int[] { 8, 1, 65 };
+            return CompareVersions(VersionParts(sys.Version), release81) < 0 && CompareVersions(VersionParts(entry.Version), release81) > 0;
+        }
+
+        /// <summary>
+        /// True when the image's variant does not match the system mode: a branch image (with
+        /// branch fields, "... build n") for a unit out of branch mode, or the other way round.
+        /// </summary>
+        private bool WarnIfBinaryVariantDoesNotMatchMode(WISystems sys) {
+            if (sys.CFG == null)
+                return false;
+            bool branchImage = sys.CFG.Version.Contains(" build ");
+            return branchImage != (sys.SystemMode == WISystems.IPOMode.BRANCH);
+        }
+
+        /// <summary>
+        /// True when the image is of a later major release than the unit is licensed for.
         /// </summary>
         private bool WarnCheckLicense(CfgEntry entry, WISystems sys) {
-            return false;
+            if (string.IsNullOrEmpty(sys.LicensedVersion))
+                return false;
+            return VersionParts(entry.Version)[0] > VersionParts(sys.LicensedVersion)[0];
         }
         #endregion
 

@@ -70,6 +70,10 @@ namespace UpgdWiz.Tests
             Assert.Equal("11.0 (2)", shortLine.Version);
             Assert.Equal(80000, shortLine.Timeout);
 
+            CfgEntry noLink = new CfgEntry();
+            Assert.True(noLink.Parse("\"IP 500 V2\", \"11.1 (5)\", \"ip500v2.bin\", \"Control unit\", \"\", 6000"));
+            Assert.Equal(6000, noLink.Timeout);
+
             CfgEntry noReboot = new CfgEntry();
             Assert.True(noReboot.Parse("\"IP 500 V2\", \"11.1 (5)\", \"ip500v2.bin\", \"Control unit\", \"\", \"\""));
             Assert.Equal(80000, noReboot.Timeout);

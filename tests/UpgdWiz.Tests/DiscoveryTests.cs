@@ -27,12 +27,21 @@ namespace UpgdWiz.Tests
             }
         }
 
+        /// <summary>
+        /// Closes the wizard as the user does, and waits for its servers to stop.
+        /// </summary>
+        internal static void Close(UpgradeWiz wiz)
+        {
+            wiz.Close();
+            Pump(() => BOOTPServer.Server == null && TimeServer.Server == null, 5);
+        }
+
         [Fact]
         public void TheWizardListsEachUnitAndModuleOnceWhenItAnswersAgain()
         {
             using (new StandIn(StandIn.SiteA + StandIn.SiteB))
-            using (UpgradeWiz wiz = new UpgradeWiz(UpgradeWiz.WizardDisplayTypes.DisplayUpgrade))
             {
+                UpgradeWiz wiz = new UpgradeWiz(UpgradeWiz.WizardDisplayTypes.DisplayUpgrade);
                 wiz.Show();
                 ListView list = Field<ListView>(wiz, "pbx_list");
                 Pump(() => list.Items.Count == 4, 10);
@@ -44,6 +53,7 @@ namespace UpgdWiz.Tests
                 WISystems siteB = (WISystems)list.Items.Cast<ListViewItem>().Single(i => i.Text == "Site B").Tag;
                 Assert.Equal("IP1000E", siteB.ListItem.SubItems[9].Text);
                 Assert.Equal("10.0", siteB.ListItem.SubItems[4].Text);
+                Close(wiz);
             }
         }
 
