@@ -87,6 +87,12 @@ namespace UpgdWiz
         private ConnectedUsingInitialDiscoveryHandler n;
         private int sortColumn = -1;
         private bool sortReverse = false;
+        private List<CheckBoxEx> m_groupCheckBoxes = new List<CheckBoxEx>();
+        /// <summary>
+        /// The units once discovered, for the Known Units dialog, kept in m_knownUnitsFile.
+        /// </summary>
+        private System.Data.DataSet m_knownUnits;
+        private string m_knownUnitsFile = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "UpgdWiz", "KnownUnits.xml");
         #endregion
         #endregion
         #region Properties

@@ -813,6 +813,9 @@ namespace UpgdWiz {
             if (!m_binDirectory.EndsWith("\\", StringComparison.Ordinal) && !m_binDirectory.EndsWith("/", StringComparison.Ordinal))
                 m_binDirectory += "\\";
             m_TCPDiscovery = new TCPDiscovery(this, new FoundIPOCallback(FoundIPO));
+            m_knownUnits = LoadKnownUnits(m_knownUnitsFile);
+            fsWatcherBinDirectory.Changed += fsWatcherBinDirectory_Changed;
+            fsWatcherBinDirectory.Created += fsWatcherBinDirectory_Changed;
         }
 
         #region Tracing
@@ -839,7 +842,7 @@ namespace UpgdWiz {
 
         #region Form events
         private void UpgradeWiz_Load(object sender, EventArgs e) {
-            cfg.Read(m_binDirectory);
+            ReadBinDirectory();
             broadcastAddress.Items.Add(IPAddress.Broadcast.ToString());
             foreach (IPAddress address in TFTPClient.GetLANBroadcastAddresses()) {
                 if (!broadcastAddress.Items.Contains(address.ToString()))
@@ -879,9 +882,11 @@ namespace UpgdWiz {
         }
 
         private void UpgradeWiz_Paint(object sender, PaintEventArgs e) {
+            PlaceGroupCheckBoxes();
         }
 
         private void UpgradeWiz_Resize(object sender, EventArgs e) {
+            PlaceGroupCheckBoxes();
         }
 
         /// <summary>
@@ -896,16 +901,118 @@ namespace UpgdWiz {
             Close();
         }
 
+        /// <summary>
+        /// Lists the units once discovered; the addresses chosen on OK are asked directly. Rows
+        /// deleted or refreshed there are kept in the data set file.
+        /// </summary>
         private void btnKnownUnits_Click(object sender, EventArgs e) {
+            using (KnownIPOffices dlg = new KnownIPOffices()) {
+                dlg.KnownIPOfficeDS = m_knownUnits;
+                DialogResult result = dlg.ShowDialog(this);
+                SaveKnownUnits();
+                if (result == DialogResult.OK && dlg.SelectedIPOs.Count > 0)
+                    m_TCPDiscovery.StartScan(string.Join(",", dlg.SelectedIPOs.ConvertAll(ip => ip.ToString()).ToArray()));
+            }
         }
 
+        /// <summary>
+        /// Select Directory: bin.cfg and the images are read from the folder chosen, which is
+        /// remembered for the next start, and the units are found again.
+        /// </summary>
         private void toolStripMenuItem1_Click(object sender, EventArgs e) {
+            using (FolderBrowserDialog dlg = new FolderBrowserDialog()) {
+                dlg.SelectedPath = m_binDirectory.TrimEnd('\\', '/');
+                if (dlg.ShowDialog(this) != DialogResult.OK)
+                    return;
+                m_binDirectory = dlg.SelectedPath.TrimEnd('\\', '/') + "\\";
+            }
+            m_regKey.SetValue("BinDirectory", m_binDirectory);
+            ReadBinDirectory();
+            btnBrowse_Click(sender, e);
+        }
+
+        /// <summary>
+        /// Reads bin.cfg and its images from the binary directory and watches the directory.
+        /// </summary>
+        private void ReadBinDirectory() {
+            cfg.Read(m_binDirectory);
+            fsWatcherBinDirectory.EnableRaisingEvents = false;
+            string path = m_binDirectory.TrimEnd('\\', '/');
+            if (Directory.Exists(path)) {
+                fsWatcherBinDirectory.Path = path;
+                fsWatcherBinDirectory.EnableRaisingEvents = true;
+            }
+        }
+
+        /// <summary>
+        /// An image of the binary directory changed: each entry whose image changed is read again
+        /// and the Available column follows.
+        /// </summary>
+        private void fsWatcherBinDirectory_Changed(object sender, FileSystemEventArgs e) {
+            foreach (CfgEntry entry in cfg.Entries) {
+                if (entry.HasFileChanged(m_binDirectory))
+                    entry.GetBinFileVersion(m_binDirectory);
+            }
+            foreach (ListViewItem lvi in pbx_list.Items) {
+                WISystems sys = lvi.Tag as WISystems;
+                if (sys != null && sys.CFG != null) {
+                    lvi.SubItems[chAvailable.Index].Text = sys.CFG.Version;
+                    lvi.SubItems[chRequiredLicense.Index].Text = WarnCheckLicense(sys.CFG, sys) ? ReleaseOf(sys.CFG.Version) : string.Empty;
+                }
+            }
         }
 
         private void chkUpload_CheckedChanged(object sender, EventArgs e) {
+            UpdateMemoryCardOptions();
         }
 
+        /// <summary>
+        /// Business Edition and SSL VPN are two ways of opening the unit: one at a time.
+        /// </summary>
         private void chkLaunchInBEM_CheckedChanged(object sender, EventArgs e) {
+            if (chkLaunchInBEM.Checked)
+                chkEnableSSLVPN.Checked = false;
+            UpdateMemoryCardOptions();
+        }
+
+        /// <summary>
+        /// The data set of the units once discovered, one row a control unit, read at start.
+        /// </summary>
+        private static DataSet LoadKnownUnits(string file) {
+            DataSet ds = new DataSet("KnownUnits");
+            if (File.Exists(file)) {
+                ds.ReadXml(file, XmlReadMode.ReadSchema);
+                return ds;
+            }
+            DataTable table = ds.Tables.Add("Unit");
+            foreach (string column in new string[] { Properties.Resources.SYSTEMNAME, Properties.Resources.MACADDRESS, Properties.Resources.SYSTEMTYPE, Properties.Resources.IPADDRESS, Properties.Resources.SOFTWAREVERSION })
+                table.Columns.Add(column, typeof(string));
+            return ds;
+        }
+
+        private void SaveKnownUnits() {
+            m_knownUnits.AcceptChanges();
+            Directory.CreateDirectory(Path.GetDirectoryName(m_knownUnitsFile));
+            m_knownUnits.WriteXml(m_knownUnitsFile, XmlWriteMode.WriteSchema);
+        }
+
+        /// <summary>
+        /// Remembers a control unit found, or brings its row up to date.
+        /// </summary>
+        private void RememberKnownUnit(WISystems unit) {
+            DataTable table = m_knownUnits.Tables[0];
+            DataRow row = null;
+            foreach (DataRow r in table.Rows) {
+                if (Convert.ToString(r[Properties.Resources.MACADDRESS], CultureInfo.InvariantCulture) == unit.MAC)
+                    row = r;
+            }
+            string[] values = new string[] { unit.Name, unit.MAC, unit.Type, unit.EndPoint.Address.ToString(), unit.Version };
+            if (row != null && Array.TrueForAll(values, v => Array.IndexOf(row.ItemArray, v) >= 0))
+                return;
+            if (row == null)
+                row = table.Rows.Add();
+            row.ItemArray = values;
+            SaveKnownUnits();
         }
 
         public void ProvideHelp(string topic) {
@@ -1028,6 +1135,7 @@ namespace UpgdWiz {
                 ShowSystem(unit);
                 foreach (WISystems module in unit.Modules)
                     ShowSystem(module);
+                RememberKnownUnit(unit);
             }
             pbx_list.EndUpdate();
         }
@@ -1099,16 +1207,50 @@ namespace UpgdWiz {
             e.Graphics.DrawRectangle(SystemPens.ControlDark, bar);
         }
 
+        /// <summary>
+        /// Sorts by the column clicked; a second click on the same column reverses the order.
+        /// </summary>
         private void pbx_list_ColumnClick(object sender, ColumnClickEventArgs e) {
+            sortReverse = e.Column == sortColumn && !sortReverse;
+            sortColumn = e.Column;
+            pbx_list.ListViewItemSorter = new ListViewItemComparer(sortColumn, sortReverse);
+            pbx_list.Sort();
+            PlaceGroupCheckBoxes();
         }
 
+        /// <summary>
+        /// A column hidden in this display (width 0) stays hidden.
+        /// </summary>
         private void pbx_list_ColumnWidthChanging(object sender, ColumnWidthChangingEventArgs e) {
+            if (pbx_list.Columns[e.ColumnIndex].Width == 0) {
+                e.Cancel = true;
+                e.NewWidth = 0;
+            }
         }
 
         private void pbx_list_ColumnWidthChanged(object sender, ColumnWidthChangedEventArgs e) {
+            pbx_list.Invalidate();
+            PlaceGroupCheckBoxes();
         }
 
         private void pbx_list_Scroll(object sender, EventArgs e) {
+            PlaceGroupCheckBoxes();
+        }
+
+        /// <summary>
+        /// Keeps each SCN group's check box over its group's header.
+        /// </summary>
+        private void PlaceGroupCheckBoxes() {
+            foreach (CheckBoxEx cb in m_groupCheckBoxes) {
+                ListViewGroup group = (ListViewGroup)cb.Tag;
+                if (group.Items.Count == 0) {
+                    cb.Visible = false;
+                    continue;
+                }
+                Rectangle first = group.Items[0].Bounds;
+                cb.Location = new Point(first.Left + 2, first.Top - 18);
+                cb.Visible = first.Top - 18 > 0;
+            }
         }
 
         private void pbx_list_ItemChecked(object sender, ItemCheckedEventArgs e) {
@@ -1117,28 +1259,76 @@ namespace UpgdWiz {
             UpdateMemoryCardOptions();
         }
 
+        /// <summary>
+        /// The tool tip of a row tells its status, or what the unit is when it has none.
+        /// </summary>
         private void pbx_list_ItemMouseHover(object sender, ListViewItemMouseHoverEventArgs e) {
+            e.Item.ToolTipText = Details(e.Item);
         }
 
         private void pbx_list_ItemSelectionChanged(object sender, ListViewItemSelectionChangedEventArgs e) {
+            if (e.IsSelected && !m_upgrading)
+                statusLabel.Text = Details(e.Item).Replace("\n", ", ");
         }
 
+        private string Details(ListViewItem item) {
+            WISystems sys = item.Tag as WISystems;
+            string status = item.SubItems[chStatus.Index].Text;
+            if (sys == null || status.Length > 0)
+                return status;
+            return sys.Name + "\n" + sys.Type + " " + sys.Version + "\n" + sys.MAC + "\n" + sys.EndPoint.Address;
+        }
+
+        /// <summary>
+        /// F5 refreshes the list; Ctrl+A checks every row.
+        /// </summary>
         private void pbx_list_KeyDown(object sender, KeyEventArgs e) {
+            if (e.KeyCode == Keys.F5)
+                btnBrowse_Click(sender, e);
+            else if (e.Control && e.KeyCode == Keys.A)
+                toolStripMenuItemSelectAll_Click(sender, e);
         }
 
         private void contextMenuStrip1_Opening(object sender, CancelEventArgs e) {
+            bool rows = pbx_list.Items.Count > 0 && !m_upgrading;
+            toolStripSelectDirectory.Enabled = !m_upgrading && !LocateMode;
+            toolStripRefresh.Enabled = !m_upgrading;
+            toolStripMenuItemSelectAll.Enabled = rows;
+            toolStripMenuItemSelectNone.Enabled = rows && pbx_list.CheckedItems.Count > 0;
+            toolStripMenuItemSelectPBXandEXPs.Enabled = rows;
+            toolStripMenuItemDeselectPBXandEXPs.Enabled = rows && pbx_list.CheckedItems.Count > 0;
+            toolStripUpgrade.Enabled = !m_upgrading && !LocateMode && pbx_list.CheckedItems.Count > 0;
         }
 
         private void toolStripMenuItemSelectAll_Click(object sender, EventArgs e) {
+            CheckRows(lvi => true, true);
         }
 
         private void toolStripMenuItemSelectNone_Click(object sender, EventArgs e) {
+            CheckRows(lvi => true, false);
         }
 
         private void toolStripMenuItemSelectPBXandEXPs_Click(object sender, EventArgs e) {
+            CheckRows(IsPBXorEXP, true);
         }
 
         private void toolStripMenuItemDeselectPBXandEXPs_Click(object sender, EventArgs e) {
+            CheckRows(IsPBXorEXP, false);
+        }
+
+        /// <summary>
+        /// A control unit or an expansion module reached through it.
+        /// </summary>
+        private static bool IsPBXorEXP(ListViewItem lvi) {
+            WISystems sys = lvi.Tag as WISystems;
+            return sys != null && (sys.IsCPU || sys.IsTDM);
+        }
+
+        private void CheckRows(Predicate<ListViewItem> which, bool check) {
+            foreach (ListViewItem lvi in pbx_list.Items) {
+                if (which(lvi))
+                    SetItemCheckedState(lvi, check);
+            }
         }
 
         private void SetItemCheckedState(ListViewItem item, bool check) {
@@ -1154,6 +1344,16 @@ namespace UpgdWiz {
         /// no upgrade runs; the options under Upload apply only with Upload on.
         /// </summary>
         private void UpdateMemoryCardOptions() {
+            bool memoryCard = false;
+            foreach (ListViewItem lvi in pbx_list.CheckedItems) {
+                WISystems sys = lvi.Tag as WISystems;
+                if (sys != null && sys.IsCPU && sys.Type == "IP 500 V2")
+                    memoryCard = true;
+            }
+            bool enable = memoryCard && !m_upgrading;
+            chkUpload.Enabled = enable;
+            chkLaunchInBEM.Enabled = enable && chkUpload.Checked;
+            chkEnableSSLVPN.Enabled = enable && chkUpload.Checked && !chkLaunchInBEM.Checked;
         }
         #endregion
 
