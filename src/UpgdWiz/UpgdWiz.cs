@@ -83,6 +83,7 @@ namespace UpgdWiz
         private DummyManagedCfgSystem m_dummySystem = new DummyManagedCfgSystem();
         private TCPDiscovery m_TCPDiscovery;
         private AutoMode GoAuto = new AutoMode();
+        private string m_autoModeError = null;
         private InitialInstallationRequest p;
         private ConnectedUsingInitialDiscoveryHandler n;
         private int sortColumn = -1;

@@ -808,7 +808,14 @@ namespace UpgdWiz {
             m_regKey = Registry.CurrentUser.CreateSubKey("Software\\UpgdWiz");
             m_binDirectory = Convert.ToString(m_regKey.GetValue("BinDirectory", Environment.CurrentDirectory), CultureInfo.InvariantCulture);
             if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
-                GoAuto.CheckCommandLine(Environment.GetCommandLineArgs(), ref m_binDirectory);
+                try {
+                    GoAuto.CheckCommandLine(Environment.GetCommandLineArgs(), ref m_binDirectory);
+                }
+                catch (FormatException ex) {
+                    // A bad address or count leaves the wizard as a plain start; Load tells why.
+                    GoAuto = new AutoMode();
+                    m_autoModeError = ex.Message;
+                }
             }
             if (!m_binDirectory.EndsWith("\\", StringComparison.Ordinal) && !m_binDirectory.EndsWith("/", StringComparison.Ordinal))
                 m_binDirectory += "\\";
@@ -854,6 +861,12 @@ namespace UpgdWiz {
             TimeServer.InitialiseTimeServer();
             if (displaytype == WizardDisplayTypes.DisplayUpgrade && BOOTPServer.InitialiseBOOTPServer(m_dummySystem))
                 BOOTPServer.Server.AddProgressChangedEventHandler(bootp_ProgressChanged);
+            if (m_autoModeError != null)
+                BeginInvoke(new MethodInvoker(delegate { ShowMessageBox(this, m_autoModeError, MessageBoxIcon.Error); }));
+            if (GoAuto.Enabled) {
+                BeginInvoke(new MethodInvoker(StartAutoUpgrade));
+                return;
+            }
             StartDiscovery();
             whoisTimer.Enabled = true;
         }
@@ -862,6 +875,7 @@ namespace UpgdWiz {
         /// The window stays while an upgrade runs; otherwise discovery stops.
         /// </summary>
         private void UpgradeWiz_FormClosing(object sender, FormClosingEventArgs e) {
+            GoAuto.KillApp = true;
             if (upgrade_worker.IsBusy) {
                 e.Cancel = true;
                 return;
@@ -1473,6 +1487,39 @@ namespace UpgdWiz {
             }
         }
 
+        #region Auto mode
+        /// <summary>
+        /// One iteration of the unattended upgrade: the unit of the command line is found, checked
+        /// and upgraded with its password, no dialog showing.
+        /// </summary>
+        private void StartAutoUpgrade() {
+            GoAuto.Iterations++;
+            TraceEvent(TraceEventType.Information, (int)TraceEvents.AUTOMODE, "AUTO: Iteration {0}: upgrading {1} from \"{2}\".", GoAuto.Iterations, GoAuto.Address, m_binDirectory);
+            cfg.Read(m_binDirectory);
+            if (GoSilentDirectAccess(GoAuto.Address, string.Empty, GoAuto.Password))
+                btnUpgrade_Click(this, EventArgs.Empty);
+            if (!upgrade_worker.IsBusy)
+                EndAutoIteration(false);
+        }
+
+        /// <summary>
+        /// Counts the iteration's result, then starts the next one, or ends: Count iterations, or
+        /// without end for a count of 0, until KillApp; with AutoClose the window closes.
+        /// </summary>
+        private void EndAutoIteration(bool successful) {
+            if (!successful)
+                GoAuto.FailedCount++;
+            TraceEvent(TraceEventType.Information, (int)TraceEvents.AUTOMODE, "AUTO: Iteration {0} {1}; {2} failed so far.", GoAuto.Iterations, successful ? "successful" : "failed", GoAuto.FailedCount);
+            if (!GoAuto.KillApp && (GoAuto.Infinite || GoAuto.Iterations < GoAuto.Count)) {
+                BeginInvoke(new MethodInvoker(StartAutoUpgrade));
+                return;
+            }
+            TraceEvent(TraceEventType.Information, (int)TraceEvents.AUTOMODE, "AUTO: Done: {0} iteration(s), {1} failed.", GoAuto.Iterations, GoAuto.FailedCount);
+            if (GoAuto.AutoClose)
+                BeginInvoke(new MethodInvoker(Close));
+        }
+        #endregion
+
         private void upgrade_worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
             marqueeTimer.Enabled = false;
             if (e.Error != null)
@@ -1485,6 +1532,12 @@ namespace UpgdWiz {
             btnCancel.Enabled = true;
             btnUpgrade.Enabled = LocateMode || pbx_list.CheckedItems.Count > 0;
             UpdateMemoryCardOptions();
+            if (GoAuto.Enabled) {
+                bool successful = e.Error == null;
+                foreach (ListViewItem lvi in pbx_list.CheckedItems)
+                    successful &= lvi.SubItems[chStatus.Index].Text == Properties.Resources.sSuccessful;
+                EndAutoIteration(successful);
+            }
         }
 
         /// <summary>
