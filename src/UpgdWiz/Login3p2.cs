@@ -16,6 +16,11 @@ namespace UpgdWiz
         private readonly TextBox txtPassword = new TextBox();
         private readonly CheckBox chkReuse = new CheckBox();
         private bool isSecurityLogin;
+        /// <summary>
+        /// Whether the reuse option shows; kept apart, since a control of a closed dialog reads as
+        /// not visible.
+        /// </summary>
+        private bool showReuse;
 
         public Login3p2() : this(false)
         {
@@ -45,7 +50,7 @@ namespace UpgdWiz
             chkReuse.SetBounds(12, 104, 336, 22);
             chkReuse.Text = Properties.Resources.sReuseCredential;
             chkReuse.Checked = scnMode;
-            chkReuse.Visible = scnMode;
+            ShowReuseCredential = scnMode;
             Button btnOk = NewButton(Properties.Resources.sOK, DialogResult.OK, 106);
             Button btnSkip = NewButton(Properties.Resources.sSkip, DialogResult.Ignore, 187);
             Button btnCancel = NewButton(Properties.Resources.sCancel, DialogResult.Cancel, 268);
@@ -78,12 +83,16 @@ namespace UpgdWiz
 
         public bool ReuseCredential
         {
-            get { return chkReuse.Visible && chkReuse.Checked; }
+            get { return showReuse && chkReuse.Checked; }
         }
 
         public bool ShowReuseCredential
         {
-            set { chkReuse.Visible = value; }
+            set
+            {
+                showReuse = value;
+                chkReuse.Visible = value;
+            }
         }
 
         /// <summary>

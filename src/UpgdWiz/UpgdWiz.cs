@@ -114,6 +114,50 @@ namespace UpgdWiz
             get { return _scnSecurityDiscovery; }
             set { _scnSecurityDiscovery = value; }
         }
+        public bool SCNDiscovery
+        {
+            get { return _scnDiscovery; }
+            set { _scnDiscovery = value; }
+        }
+        /// <summary>
+        /// Rules of a calling program that limit the units listed until the button is pressed.
+        /// </summary>
+        public SCNRuleData SCNRules
+        {
+            set
+            {
+                _scnRulesObj = value;
+                _scnRuleEngineOn = value != null;
+            }
+        }
+        /// <summary>
+        /// The version of the calling manager; a unit of a later version may be connected to from
+        /// the plain locate display.
+        /// </summary>
+        public static string ManagerVersion
+        {
+            get { return _ManagerVersion; }
+            set { _ManagerVersion = value; }
+        }
+        /// <summary>
+        /// Called with true when a unit in its initial (default) configuration is logged in to.
+        /// </summary>
+        public InitialInstallationRequest InitialInstallationRequested
+        {
+            set { p = value; }
+        }
+        /// <summary>
+        /// Called on the first connect of the locate display.
+        /// </summary>
+        public ConnectedUsingInitialDiscoveryHandler ConnectedUsingInitialDiscovery
+        {
+            set { n = value; }
+        }
+        /// <summary>
+        /// Every unit listed when the button was pressed, with the credentials given; the one
+        /// connected to is checked (its ListItem.Checked).
+        /// </summary>
+        public List<WISystems> DiscoverableIPO => _discoverableIPO;
         public string LoginCaption { get; set; }
         public string LastLogedInUser { get; set; }
         public static CultureInfo CultureToUse { get; set; } = CultureInfo.CurrentUICulture;

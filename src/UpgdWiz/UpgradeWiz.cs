@@ -820,6 +820,8 @@ namespace UpgdWiz {
             if (!m_binDirectory.EndsWith("\\", StringComparison.Ordinal) && !m_binDirectory.EndsWith("/", StringComparison.Ordinal))
                 m_binDirectory += "\\";
             m_TCPDiscovery = new TCPDiscovery(this, new FoundIPOCallback(FoundIPO));
+            if (LocateMode)
+                SetUpLocateDisplay();
             m_knownUnits = LoadKnownUnits(m_knownUnitsFile);
             fsWatcherBinDirectory.Changed += fsWatcherBinDirectory_Changed;
             fsWatcherBinDirectory.Created += fsWatcherBinDirectory_Changed;
@@ -893,6 +895,8 @@ namespace UpgdWiz {
         }
 
         private void UpgradeWiz_HelpRequested(object sender, HelpEventArgs hlpevent) {
+            ProvideHelp(HelpContextEnum.CFG_UPGRADEWIZ);
+            hlpevent.Handled = true;
         }
 
         private void UpgradeWiz_Paint(object sender, PaintEventArgs e) {
@@ -1029,10 +1033,15 @@ namespace UpgdWiz {
             SaveKnownUnits();
         }
 
+        /// <summary>
+        /// Opens the help file beside the program at the topic.
+        /// </summary>
         public void ProvideHelp(string topic) {
+            Help.ShowHelp(this, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpgdWiz.chm"), HelpNavigator.Topic, topic);
         }
 
         public void ProvideHelp(HelpContextEnum topic) {
+            Help.ShowHelp(this, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UpgdWiz.chm"), HelpNavigator.TopicId, ((int)topic).ToString(CultureInfo.InvariantCulture));
         }
         #endregion
 
@@ -1144,14 +1153,18 @@ namespace UpgdWiz {
                     continue;
                 IPAddress address = IPAddress.Parse(data.Address);
                 WISystems unit = new WISystems(cfg, null, address, records[0], data.LocalNICAddress);
+                if (unit.NoContact || !AllowedBySCNRules(unit))
+                    continue;
                 for (int i = 1; i < records.Count; ++i)
                     new WISystems(cfg, unit, address, records[i], data.LocalNICAddress);
                 ShowSystem(unit);
                 foreach (WISystems module in unit.Modules)
                     ShowSystem(module);
+                GroupSCN(unit);
                 RememberKnownUnit(unit);
             }
             pbx_list.EndUpdate();
+            PlaceGroupCheckBoxes();
         }
 
         private void ShowSystem(WISystems sys) {
@@ -1262,8 +1275,9 @@ namespace UpgdWiz {
                     continue;
                 }
                 Rectangle first = group.Items[0].Bounds;
-                cb.Location = new Point(first.Left + 2, first.Top - 18);
-                cb.Visible = first.Top - 18 > 0;
+                cb.Location = new Point(2, first.Top - 26);
+                cb.Visible = first.Top - 26 > 0;
+                cb.BringToFront();
             }
         }
 
@@ -1634,11 +1648,110 @@ namespace UpgdWiz {
         #endregion
 
         #region Locate
+        /// <summary>
+        /// In the locate displays the button connects and closes the window with OK, and what
+        /// only upgrading needs is hidden.
+        /// </summary>
+        private void SetUpLocateDisplay() {
+            btnUpgrade.DialogResult = DialogResult.OK;
+            btnUpgrade.Text = Properties.Resources.sConnect;
+            btnCancel.Text = Properties.Resources.sCancel;
+            foreach (ColumnHeader ch in new ColumnHeader[] { chLicensedVer, chRequiredLicense, chAvailable, chStatus, chProgress })
+                ch.Width = 0;
+            TLPCheckBoxesLeft.Visible = false;
+            TLPCheckBoxesRight.Visible = false;
+        }
+
+        /// <summary>
+        /// True when a checked unit runs a later version than the calling manager.
+        /// </summary>
         private bool BuildVersionCoreHigherThanMgr() {
+            if (string.IsNullOrEmpty(_ManagerVersion))
+                return false;
+            foreach (ListViewItem lvi in pbx_list.CheckedItems) {
+                WISystems sys = lvi.Tag as WISystems;
+                if (sys != null && CompareVersions(VersionParts(sys.Version), VersionParts(_ManagerVersion)) > 0)
+                    return true;
+            }
             return false;
         }
 
+        /// <summary>
+        /// Asks the address typed in tbHostName directly and checks the unit that answers; the
+        /// window stays open for the user to connect to it.
+        /// </summary>
         private void GoDirectAccess() {
+            DialogResult = DialogResult.None;
+            IPAddress address;
+            LocatedIPOffice lipo = null;
+            if (IPAddress.TryParse(tbHostName.Text.Trim(), out address))
+                lipo = WhoIs2.GetIPOHostDetails(address);
+            if (lipo == null) {
+                tbHostName.Focus();
+                statusLabel.Text = string.Format(CultureInfo.CurrentCulture, Properties.Resources.sTCPDiscoveryDone, 0, 1);
+                return;
+            }
+            FoundIPO(lipo);
+            foreach (ListViewItem lvi in pbx_list.Items) {
+                WISystems sys = (WISystems)lvi.Tag;
+                if (sys.IsCPU && sys.EndPoint.Address.Equals(address))
+                    SetItemCheckedState(lvi, true);
+            }
+        }
+
+        /// <summary>
+        /// While SCN rules hold, a unit is listed only when its address is in IPFilterList (where
+        /// one is given) and its version is not above MaxAllowedVersion (where one is given).
+        /// </summary>
+        private bool AllowedBySCNRules(WISystems unit) {
+            if (!_scnRuleEngineOn || _scnRulesObj == null)
+                return true;
+            if (_scnRulesObj.IPFilterList != null && _scnRulesObj.IPFilterList.Count > 0 && !_scnRulesObj.IPFilterList.Contains(unit.EndPoint.Address.ToString()))
+                return false;
+            return string.IsNullOrEmpty(_scnRulesObj.MaxAllowedVersion) ||
+                CompareVersions(VersionParts(unit.Version), VersionParts(_scnRulesObj.MaxAllowedVersion)) <= 0;
+        }
+
+        /// <summary>
+        /// SCN discovery: a unit naming SCN neighbours joins the group of any of them (one group
+        /// per SCN, with a CheckBoxEx over its header), its modules with it. The group's IPOList
+        /// holds the members named but not found.
+        /// </summary>
+        private void GroupSCN(WISystems unit) {
+            if (!_scnDiscovery || unit.SCNNeighbours.Count == 0)
+                return;
+            List<string> members = new List<string>(unit.SCNNeighbours);
+            members.Add(unit.EndPoint.Address.ToString());
+            CheckBoxEx box = m_groupCheckBoxes.Find(cb => ((List<string>)((ListViewGroup)cb.Tag).Tag).Exists(members.Contains));
+            if (box == null) {
+                ListViewGroup group = new ListViewGroup("SCN");
+                group.Tag = new List<string>();
+                pbx_list.Groups.Add(group);
+                pbx_list.ShowGroups = true;
+                box = new CheckBoxEx(Point.Empty, group);
+                box.BackColor = pbx_list.BackColor;
+                box.CheckedStateChanged += GroupCheckBox_CheckedStateChanged;
+                pbx_list.Controls.Add(box);
+                m_groupCheckBoxes.Add(box);
+            }
+            ListViewGroup scn = (ListViewGroup)box.Tag;
+            List<string> known = (List<string>)scn.Tag;
+            known.AddRange(members.FindAll(m => !known.Contains(m)));
+            scn.Header = string.Format(CultureInfo.CurrentCulture, Properties.Resources.sSCNGroup, string.Join(", ", known.ToArray()));
+            unit.ListItem.Group = scn;
+            foreach (WISystems module in unit.Modules)
+                module.ListItem.Group = scn;
+            List<string> found = new List<string>();
+            foreach (ListViewItem lvi in scn.Items)
+                found.Add(((WISystems)lvi.Tag).EndPoint.Address.ToString());
+            box.IPOList = known.FindAll(m => !found.Contains(m));
+            box.Invalidate();
+        }
+
+        private void GroupCheckBox_CheckedStateChanged(object sender, EventArgs e) {
+            CheckBoxEx box = (CheckBoxEx)sender;
+            foreach (ListViewItem lvi in ((ListViewGroup)box.Tag).Items)
+                SetItemCheckedState(lvi, box.Checked);
         }
         #endregion
     }

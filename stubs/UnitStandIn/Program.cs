@@ -62,8 +62,14 @@ namespace UnitStandIn
             if (args.Length > 1)
                 rebootSeconds = int.Parse(args[1]);
             Load(args[0]);
-            Socket any = Udp(new IPEndPoint(IPAddress.Any, 69));
-            new Thread(() => Serve(any, null)) { IsBackground = true }.Start();
+            // Broadcasts, to all and to each units' subnet, reach the sockets bound to those
+            // addresses; a request to an address no unit has goes unanswered.
+            foreach (IPAddress broadcast in units.Select(u => new IPAddress(u.Address.GetAddressBytes().Take(3).Concat(new byte[] { 255 }).ToArray()))
+                .Concat(new[] { IPAddress.Broadcast }).Distinct())
+            {
+                Socket all = Udp(new IPEndPoint(broadcast, 69));
+                new Thread(() => Serve(all, null)) { IsBackground = true }.Start();
+            }
             foreach (Unit unit in units)
             {
                 Socket so = Udp(new IPEndPoint(unit.Address, 69));
@@ -112,8 +118,8 @@ namespace UnitStandIn
         }
 
         /// <summary>
-        /// Requests to port 69: on the any-address socket only a broadcast who-is, answered by every
-        /// unit; on a unit's own socket every request, answered by that unit.
+        /// Requests to port 69: on a broadcast socket only a who-is, answered by every unit; on a
+        /// unit's own socket every request, answered by that unit.
         /// </summary>
         static void Serve(Socket so, Unit unit)
         {
