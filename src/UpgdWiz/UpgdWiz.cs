@@ -69,6 +69,7 @@ namespace UpgdWiz
         /// </summary>
         private string m_binDirectory;
         private bool m_upgrading = false;
+        private bool m_discoveryPending = false;
         private bool scnMode = false;
         private bool _scnDiscovery = false;
         private bool _scnSecurityDiscovery = false;

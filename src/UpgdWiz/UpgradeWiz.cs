@@ -1067,10 +1067,12 @@ namespace UpgdWiz {
         private void btnBrowse_Click(object sender, EventArgs e) {
             if (m_upgrading)
                 return;
-            whois_worker.CancelAsync();
             pbx_list.Items.Clear();
             UpdateMemoryCardOptions();
-            if (!whois_worker.IsBusy)
+            // A who-is under way is stopped; the new one starts when it has ended.
+            m_discoveryPending = whois_worker.IsBusy;
+            whois_worker.CancelAsync();
+            if (!m_discoveryPending)
                 StartDiscovery();
             if (tbHostName.Text.Trim().Length > 0)
                 m_TCPDiscovery.StartScan(tbHostName.Text);
@@ -1081,7 +1083,6 @@ namespace UpgdWiz {
         }
 
         private void broadcastAddress_SelectionChangeCommitted(object sender, EventArgs e) {
-            whois_worker.CancelAsync();
             BeginInvoke(new MethodInvoker(delegate { btnBrowse_Click(sender, e); }));
         }
 
@@ -1124,6 +1125,11 @@ namespace UpgdWiz {
         }
 
         private void whois_worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            if (m_discoveryPending) {
+                m_discoveryPending = false;
+                StartDiscovery();
+                return;
+            }
             if (e.Error != null) {
                 statusLabel.Text = e.Error.Message;
                 return;
@@ -1281,7 +1287,16 @@ namespace UpgdWiz {
             }
         }
 
+        /// <summary>
+        /// In the upgrade display a row with no image in bin.cfg has nothing to upgrade, so it
+        /// stays unchecked.
+        /// </summary>
         private void pbx_list_ItemChecked(object sender, ItemCheckedEventArgs e) {
+            WISystems sys = e.Item.Tag as WISystems;
+            if (e.Item.Checked && !LocateMode && sys != null && sys.CFG == null) {
+                e.Item.Checked = false;
+                return;
+            }
             if (!m_upgrading)
                 btnUpgrade.Enabled = LocateMode || pbx_list.CheckedItems.Count > 0;
             UpdateMemoryCardOptions();

@@ -69,7 +69,11 @@ namespace UpgdWiz.Tests
             string units = StandIn.SiteA + "module|Voicemail|LAN|00e007010a04|11.0 (5)\n";
             using (new StandIn(units))
             {
+                string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "upgdwiz-list") + System.IO.Path.DirectorySeparatorChar;
+                System.IO.Directory.CreateDirectory(dir);
+                System.IO.File.WriteAllText(dir + "bin.cfg", "IP 500 V2,11.1 (1),a.bin\r\nANALOGUE POTS8,11.1 (1),b.bin\r\nVoicemail,11.1 (1),c.bin\r\n");
                 UpgradeWiz wiz = new UpgradeWiz(UpgradeWiz.WizardDisplayTypes.DisplayUpgrade);
+                typeof(UpgradeWiz).GetField("m_binDirectory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(wiz, dir);
                 wiz.Show();
                 ListView list = DiscoveryTests.Field<ListView>(wiz, "pbx_list");
                 DiscoveryTests.Pump(() => list.Items.Count == 4, 10);
@@ -77,7 +81,7 @@ namespace UpgdWiz.Tests
                 Button upgrade = DiscoveryTests.Field<Button>(wiz, "btnUpgrade");
                 Assert.False(upgrade.Enabled);
                 DiscoveryTests.Field<ToolStripMenuItem>(wiz, "toolStripMenuItemSelectPBXandEXPs").PerformClick();
-                Assert.Equal("ANALOGUE POTS8,DIG DCPx16,Site A", checkedRows());
+                Assert.Equal("ANALOGUE POTS8,Site A", checkedRows());
                 Assert.True(upgrade.Enabled);
                 DiscoveryTests.Field<ToolStripMenuItem>(wiz, "toolStripMenuItemSelectAll").PerformClick();
                 DiscoveryTests.Field<ToolStripMenuItem>(wiz, "toolStripMenuItemDeselectPBXandEXPs").PerformClick();
