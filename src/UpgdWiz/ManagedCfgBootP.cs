@@ -5,11 +5,12 @@ namespace UpgdWiz
     /// </summary>
     public class ManagedCfgBootP
     {
-        private readonly DummyManagedCfgSystem system;
-
+        /// <summary>
+        /// system is the configuration the profile belongs to; the wizard keeps profiles of its
+        /// own in ManagedCfgSystem alone, so no more of it is kept.
+        /// </summary>
         public ManagedCfgBootP(DummyManagedCfgSystem system)
         {
-            this.system = system;
         }
 
         public string Mac { get; set; }

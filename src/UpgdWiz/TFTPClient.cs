@@ -40,14 +40,13 @@ namespace UpgdWiz
         private int count;
         private EndPoint remoteEP = new IPEndPoint(IPAddress.Any, 0);
         private int errorCode;
-        private string errorMessage;
 
         /////////////////////////////////////////////////
         // Public Data.                                //
         /////////////////////////////////////////////////
 
         /// <summary>Milliseconds to wait for each answer before sending again.</summary>
-        public static int TimeoutMs = 2000;
+        private const int TimeoutMs = 2000;
 
         /// <summary>The sender of the last packet received.</summary>
         public EndPoint RemoteEndPoint
@@ -64,11 +63,6 @@ namespace UpgdWiz
         public int ErrorCode
         {
             get { return errorCode; }
-        }
-
-        public string ErrorMessage
-        {
-            get { return errorMessage; }
         }
 
         /////////////////////////////////////////////////
@@ -235,7 +229,7 @@ namespace UpgdWiz
                 }
                 if (op != DATA)
                 {
-                    Fail("unexpected answer " + op);
+                    Fail();
                     return null;
                 }
                 if (Block() == expected)
@@ -263,7 +257,7 @@ namespace UpgdWiz
             if (!Exchange(ref to, packet))
                 return false;
             if (Opcode() != OACK && !(Opcode() == ACK && Block() == 0))
-                return Fail("unexpected answer " + Opcode());
+                return Fail();
             int blocks = data.Length / BlockSize + 1;
             for (int block = 1; block <= blocks; ++block)
             {
@@ -279,7 +273,7 @@ namespace UpgdWiz
                     if (!Exchange(ref to, packet))
                         return false;
                     if (Opcode() != ACK)
-                        return Fail("unexpected answer " + Opcode());
+                        return Fail();
                 } while (Block() != (ushort)block);
                 if (progress != null)
                     progress(block * 100 / blocks);
@@ -306,10 +300,12 @@ namespace UpgdWiz
             socket.SendTo(packet, to);
         }
 
-        private bool Fail(string message)
+        /// <summary>
+        /// An answer that is no answer to the request, or none at all: ErrorCode -1.
+        /// </summary>
+        private bool Fail()
         {
             errorCode = -1;
-            errorMessage = message;
             return false;
         }
 
@@ -334,14 +330,13 @@ namespace UpgdWiz
                     if (Opcode() == ERROR)
                     {
                         errorCode = Block();
-                        errorMessage = Encoding.ASCII.GetString(buffer, 4, count - 4).TrimEnd('\0');
                         return false;
                     }
                     errorCode = 0;
                     return true;
                 }
             }
-            return Fail("no answer");
+            return Fail();
         }
 
         private static byte[] Ack(ushort block)

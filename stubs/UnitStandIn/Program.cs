@@ -238,7 +238,8 @@ namespace UnitStandIn
                 Send(so, client, Packet(ERROR, 101, Encoding.ASCII.GetBytes("Insufficient memory\0")));
                 return;
             }
-            Send(so, client, Packet(OACK, 0, Encoding.ASCII.GetBytes(tsize == null ? "" : "tsize\0" + tsize + "\0")).Where((b, i) => i != 2 && i != 3).ToArray());
+            // OACK: the opcode, then the options taken, with no block number.
+            Send(so, client, new byte[] { 0, (byte)OACK }.Concat(Encoding.ASCII.GetBytes(tsize == null ? "" : "tsize\0" + tsize + "\0")).ToArray());
             MemoryStream image = new MemoryStream();
             byte[] buf = new byte[2048];
             ushort expected = 1;

@@ -22,7 +22,7 @@ namespace Galdevia.IPOffice.WhoIs2
         /// <summary>
         /// Connect, send and read each give up after this many milliseconds.
         /// </summary>
-        public static int TimeoutMs = 3000;
+        private const int TimeoutMs = 3000;
 
         /// <summary>
         /// One match per record: a record starts with its mac and takes every key="value" pair up
