@@ -76,6 +76,8 @@ namespace UnitStandIn
                 Unit u = unit;
                 new Thread(() => Serve(so, u)) { IsBackground = true }.Start();
                 TcpListener listener = new TcpListener(unit.Address, 69);
+                // Host queries the stand-in closed leave the port in TIME_WAIT for a while.
+                listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                 listener.Start();
                 new Thread(() => ServeTcp(listener, u)) { IsBackground = true }.Start();
             }
