@@ -1159,7 +1159,7 @@ namespace UpgdWiz {
                     continue;
                 IPAddress address = IPAddress.Parse(data.Address);
                 WISystems unit = new WISystems(cfg, null, address, records[0], data.LocalNICAddress);
-                if (unit.NoContact || !AllowedBySCNRules(unit))
+                if (!AllowedBySCNRules(unit))
                     continue;
                 for (int i = 1; i < records.Count; ++i)
                     new WISystems(cfg, unit, address, records[i], data.LocalNICAddress);

@@ -29,11 +29,6 @@ namespace UpgdWiz
             APPSERVER
         }
 
-        /// <summary>
-        /// The state of a record made for a unit that did not answer.
-        /// </summary>
-        private const string StateNoContact = "3";
-
         /////////////////////////////////////////////////
         // Private Data.                               //
         /////////////////////////////////////////////////
@@ -52,7 +47,6 @@ namespace UpgdWiz
         private IPOMode systemMode = IPOMode.UNKNOWN;
         private bool defaultConfig;
         private List<string> scnNeighbours = new List<string>();
-        private string state;
         private int vermaj;
         private int vermin;
 
@@ -81,8 +75,6 @@ namespace UpgdWiz
         public IPOMode SystemMode { get { return systemMode; } }
         public bool DefaultConfig { get { return defaultConfig; } }
         public List<string> SCNNeighbours { get { return scnNeighbours; } }
-        /// <summary>The record stands for a unit that did not answer.</summary>
-        public bool NoContact { get { return state == StateNoContact; } }
 
         public bool IsCPU { get { return unitClass == "CPU"; } }
         /// <summary>A module reached through its control unit.</summary>
@@ -129,7 +121,6 @@ namespace UpgdWiz
                     case "name": name = value; break;
                     case "lic": licensedVersion = value; break;
                     case "defcfg": defaultConfig = value == "1"; break;
-                    case "state": state = value; break;
                     case "scn": scnNeighbours.AddRange(value.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)); break;
                     case "mode":
                         if (Enum.IsDefined(typeof(IPOMode), value.ToUpperInvariant()))

@@ -7,7 +7,7 @@ namespace UpgdWiz.Tests
     public class LocateTests
     {
         [Fact]
-        public void GoSilentDirectAccessChecksTheUnitThatAnswersOrReturnsFalse()
+        public void GoSilentDirectAccessChecksTheUnitAtTheAddressAnsweringOrNot()
         {
             using (new StandIn(StandIn.SiteA))
             {
@@ -22,8 +22,12 @@ namespace UpgdWiz.Tests
                 Assert.Equal("secret", unit.Password);
                 Assert.Equal(3, list.Items.Count);
 
-                Assert.False(wiz.GoSilentDirectAccess("198.51.100.14", "Administrator", "secret"));
-                Assert.Empty(list.Items);
+                Assert.True(wiz.GoSilentDirectAccess("198.51.100.14", "Administrator", "pw"));
+                ListViewItem silent = Assert.Single(list.Items.Cast<ListViewItem>());
+                Assert.True(silent.Checked);
+                Assert.Equal("198.51.100.14", ((WISystems)silent.Tag).Name);
+                Assert.Equal("Administrator", ((WISystems)silent.Tag).UserName);
+                Assert.Equal("pw", ((WISystems)silent.Tag).Password);
                 Assert.False(wiz.GoSilentDirectAccess("not an address", "Administrator", "secret"));
                 DiscoveryTests.Close(wiz);
             }
