@@ -58,6 +58,26 @@ namespace UpgdWiz.Tests
         }
 
         [Fact]
+        public void ARefreshAsksTheHostsTypedOverTcp()
+        {
+            using (new StandIn(StandIn.SiteA))
+            {
+                UpgradeWiz wiz = new UpgradeWiz(UpgradeWiz.WizardDisplayTypes.DisplayUpgrade);
+                wiz.Show();
+                ListView list = Field<ListView>(wiz, "pbx_list");
+                Pump(() => list.Items.Count == 3, 10);
+                Field<ComboBox>(wiz, "broadcastAddress").Text = "198.51.100.200";
+                Field<TextBox>(wiz, "tbHostName").Text = "198.51.100.10";
+                Field<Button>(wiz, "btnBrowse").PerformClick();
+                Assert.Empty(list.Items);
+                Pump(() => list.Items.Count == 3, 10);
+                Assert.Equal(3, list.Items.Count);
+                Assert.Equal(100, Field<ProgressBar>(wiz, "TCPDiscoveryProgress").Value);
+                Close(wiz);
+            }
+        }
+
+        [Fact]
         public void AWhoIsBroadcastGetsOneAnswerFromEachUnit()
         {
             using (new StandIn(StandIn.SiteA + StandIn.SiteB))

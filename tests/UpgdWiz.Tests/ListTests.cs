@@ -64,6 +64,65 @@ namespace UpgdWiz.Tests
         }
 
         [Fact]
+        public void ANewImageInTheBinaryDirectoryChangesTheAvailableVersion()
+        {
+            string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "upgdwiz-watch") + System.IO.Path.DirectorySeparatorChar;
+            System.IO.Directory.CreateDirectory(dir);
+            System.IO.File.WriteAllBytes(dir + "v2.bin", ConfigTests.HdrImage(11, 1, 7));
+            System.IO.File.WriteAllText(dir + "bin.cfg", "IP 500 V2,11.0 (1),v2.bin\r\n");
+            using (new StandIn(StandIn.SiteA))
+            {
+                UpgradeWiz wiz = new UpgradeWiz(UpgradeWiz.WizardDisplayTypes.DisplayUpgrade);
+                typeof(UpgradeWiz).GetField("m_binDirectory", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(wiz, dir);
+                wiz.Show();
+                ListView list = DiscoveryTests.Field<ListView>(wiz, "pbx_list");
+                DiscoveryTests.Pump(() => list.Items.Count == 3, 10);
+                ListViewItem siteA = list.Items.Cast<ListViewItem>().Single(i => i.Text == "Site A");
+                Assert.Equal("11.1 (7)", siteA.SubItems[6].Text);
+                System.IO.File.WriteAllBytes(dir + "v2.bin", ConfigTests.HdrImage(11, 2, 9));
+                System.IO.File.SetLastWriteTime(dir + "v2.bin", DateTime.Now.AddMinutes(1));
+                DiscoveryTests.Pump(() => siteA.SubItems[6].Text == "11.2 (9)", 5);
+                Assert.Equal("11.2 (9)", siteA.SubItems[6].Text);
+                DiscoveryTests.Close(wiz);
+            }
+        }
+
+        [Fact]
+        public void AUnitFoundIsKnownAndTheKnownUnitsChosenAreFoundAgain()
+        {
+            using (new StandIn(StandIn.SiteA))
+            {
+                UpgradeWiz wiz = new UpgradeWiz(UpgradeWiz.WizardDisplayTypes.DisplayUpgrade);
+                DataTable known = DiscoveryTests.Field<DataSet>(wiz, "m_knownUnits").Tables[0];
+                known.Rows.Clear();
+                wiz.Show();
+                ListView list = DiscoveryTests.Field<ListView>(wiz, "pbx_list");
+                DiscoveryTests.Pump(() => list.Items.Count == 3, 10);
+                Assert.Contains(known.Rows.Cast<DataRow>(), r => r.ItemArray.SequenceEqual(new object[] { "Site A", "00e007010a01", "IP 500 V2", "198.51.100.10", "11.0 (5)" }));
+
+                DiscoveryTests.Field<ComboBox>(wiz, "broadcastAddress").Text = "198.51.100.200";
+                DiscoveryTests.Field<Button>(wiz, "btnBrowse").PerformClick();
+                Timer chooser = new Timer { Interval = 100, Enabled = true };
+                chooser.Tick += delegate
+                {
+                    KnownIPOffices dlg = Application.OpenForms.OfType<KnownIPOffices>().FirstOrDefault();
+                    if (dlg == null)
+                        return;
+                    chooser.Stop();
+                    DataGridView grid = (DataGridView)typeof(KnownIPOffices).GetField("dgvKnownOffices", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dlg);
+                    grid.ClearSelection();
+                    grid.Rows.Cast<DataGridViewRow>().First(r => (string)r.Cells[3].Value == "198.51.100.10").Selected = true;
+                    ((Button)typeof(KnownIPOffices).GetField("btnOk", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(dlg)).PerformClick();
+                };
+                DiscoveryTests.Field<Button>(wiz, "btnKnownUnits").PerformClick();
+                chooser.Dispose();
+                DiscoveryTests.Pump(() => list.Items.Count == 3, 10);
+                Assert.Equal(3, list.Items.Count);
+                DiscoveryTests.Close(wiz);
+            }
+        }
+
+        [Fact]
         public void TheSelectMenusCheckTheRowsTheyName()
         {
             string units = StandIn.SiteA + "module|Voicemail|LAN|00e007010a04|11.0 (5)\n";

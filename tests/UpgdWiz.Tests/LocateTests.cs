@@ -34,6 +34,27 @@ namespace UpgdWiz.Tests
         }
 
         [Fact]
+        public void ConnectClosesWithTheUnitAndTheCredentialsGiven()
+        {
+            using (new StandIn(StandIn.SiteA))
+            {
+                UpgradeWiz wiz = new UpgradeWiz(UpgradeWiz.WizardDisplayTypes.DisplayLocateDontShowUser);
+                wiz.Shown += delegate
+                {
+                    wiz.GoSilentDirectAccess("198.51.100.10", "Administrator", "secret");
+                    DiscoveryTests.Field<Button>(wiz, "btnUpgrade").PerformClick();
+                    if (wiz.DialogResult == DialogResult.None)
+                        wiz.DialogResult = DialogResult.Abort;
+                };
+                Assert.Equal(DialogResult.OK, wiz.ShowDialog());
+                DiscoveryTests.Pump(() => BOOTPServer.Server == null && TimeServer.Server == null, 5);
+                WISystems unit = wiz.DiscoverableIPO.Find(s => s.ListItem.Checked);
+                Assert.Equal(new[] { "Site A", "198.51.100.10", "Administrator", "secret" },
+                    new[] { unit.Name, unit.EndPoint.Address.ToString(), unit.UserName, unit.Password });
+            }
+        }
+
+        [Fact]
         public void UnitsNamingSCNNeighboursShareAGroupWhoseCheckBoxNamesTheOnesMissing()
         {
             string units = StandIn.SiteA.Replace("|198.51.100.11|0", "|198.51.100.11,198.51.100.12|0") +

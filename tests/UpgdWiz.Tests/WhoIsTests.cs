@@ -36,7 +36,7 @@ namespace UpgdWiz.Tests
             Assert.Equal("10.0", unit.LicensedVersion);
             Assert.Equal(new[] { "198.51.100.11" }, unit.SCNNeighbours);
             Assert.True(unit.Version9p1AndHigher);
-            Assert.False(vm.Version9p1AndHigher && !vm.Version81AndHigher);
+            Assert.True(vm.Version9p1AndHigher);
             Assert.Equal(new IPEndPoint(address, 69), pots.EndPoint);
         }
     }
