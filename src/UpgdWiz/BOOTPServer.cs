@@ -103,6 +103,8 @@ namespace UpgdWiz
                         server.bpWorkerThread.RunWorkerAsync();
                         return true;
                     }
+                    // No LAN socket could be made: no server is kept, so a later call tries again.
+                    server = null;
                 }
                 catch { }
             }

@@ -59,19 +59,19 @@ namespace UpgdWiz
                     // Equal keys are ordered CPU first, then LAN, then by MAC text.
                     if (returnVal == 0)
                     {
-                        if (w1.IsCPU)
+                        if (w1.IsCPU && !w2.IsCPU)
                         {
                             returnVal = -1;
                         }
-                        else if (w2.IsCPU)
+                        else if (w2.IsCPU && !w1.IsCPU)
                         {
                             returnVal = 1;
                         }
-                        else if (w1.IsLAN)
+                        else if (w1.IsLAN && !w2.IsLAN)
                         {
                             returnVal = -1;
                         }
-                        else if (w2.IsLAN)
+                        else if (w2.IsLAN && !w1.IsLAN)
                         {
                             returnVal = 1;
                         }

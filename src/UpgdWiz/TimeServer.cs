@@ -78,6 +78,8 @@ namespace UpgdWiz
                     server.tsWorkerThread.RunWorkerAsync();
                     return true ;
                 }
+                // No LAN socket could be made: no server is kept, so a later call tries again.
+                server = null;
             }
             return false;
         }

@@ -172,7 +172,7 @@ namespace UpgdWiz {
                                         }
                                         else
                                         {
-                                            login3p2Login.UserName = sys.Parent.Password;
+                                            login3p2Login.UserName = sys.Parent.UserName;
                                         }
                                     }
                                     // In configuration locate, units in modes outside this list
@@ -254,7 +254,7 @@ namespace UpgdWiz {
                                         }
                                         else
                                         {
-                                            login3p2Login.UserName = sys.Parent.Password;
+                                            login3p2Login.UserName = sys.Parent.UserName;
                                         }
 
                                         // The reuse option is hidden on the last checked item,

@@ -39,6 +39,10 @@ namespace UpgdWiz.Tests
             Assert.Equal(new[] { other, tdm1, tdm2, lan, cpu }, items.Select(i => i.Tag));
             items.Sort(new ListViewItemComparer(1, false).Compare);
             Assert.Equal(new[] { cpu, lan, tdm2, tdm1, other }, items.Select(i => i.Tag));
+
+            ListViewItem twin = Item(Sys(null, "198.51.100.12", "mac=\"0c\" type=\"T\" class=\"CPU\" ver=\"11.0 (1)\" name=\"X\""));
+            ListViewItemComparer byName = new ListViewItemComparer(0, false);
+            Assert.Equal(new[] { 0, -1, 1 }, new[] { byName.Compare(items[0], items[0]), Math.Sign(byName.Compare(items[0], twin)), Math.Sign(byName.Compare(twin, items[0])) });
         }
 
         [Fact]

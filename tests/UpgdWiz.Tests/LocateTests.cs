@@ -39,14 +39,33 @@ namespace UpgdWiz.Tests
             using (new StandIn(StandIn.SiteA))
             {
                 UpgradeWiz wiz = new UpgradeWiz(UpgradeWiz.WizardDisplayTypes.DisplayLocateDontShowUser);
+                string prompted = null;
                 wiz.Shown += delegate
                 {
+                    wiz.GoSilentDirectAccess("198.51.100.10", "Administrator", "secret");
+                    ListView list = DiscoveryTests.Field<ListView>(wiz, "pbx_list");
+                    list.Items[0].Checked = false;
+                    list.Items[1].Checked = true;
+                    Timer answer = new Timer { Interval = 100, Enabled = true };
+                    answer.Tick += delegate
+                    {
+                        Login3p2 login = Application.OpenForms.OfType<Login3p2>().FirstOrDefault();
+                        if (login == null)
+                            return;
+                        answer.Stop();
+                        prompted = login.UserName;
+                        login.DialogResult = DialogResult.Cancel;
+                    };
+                    DiscoveryTests.Field<Button>(wiz, "btnUpgrade").PerformClick();
+                    answer.Dispose();
+
                     wiz.GoSilentDirectAccess("198.51.100.10", "Administrator", "secret");
                     DiscoveryTests.Field<Button>(wiz, "btnUpgrade").PerformClick();
                     if (wiz.DialogResult == DialogResult.None)
                         wiz.DialogResult = DialogResult.Abort;
                 };
                 Assert.Equal(DialogResult.OK, wiz.ShowDialog());
+                Assert.Equal("Administrator", prompted);
                 DiscoveryTests.Pump(() => BOOTPServer.Server == null && TimeServer.Server == null, 5);
                 WISystems unit = wiz.DiscoverableIPO.Find(s => s.ListItem.Checked);
                 Assert.Equal(new[] { "Site A", "198.51.100.10", "Administrator", "secret" },

@@ -79,6 +79,12 @@ namespace UpgdWiz.Tests
         {
             ManagedCfgSystem.AddBootP(new ManagedCfgBootP(null) { Mac = "0a0b0c0d0e01", IpAddr = "198.51.100.12", Filename = "v2.bin", Enabled = true });
             ManagedCfgSystem.AddBootP(new ManagedCfgBootP(null) { Mac = "0A0B0C0D0E02", IpAddr = "198.51.100.13", Filename = "lin\\img.bin", Enabled = true });
+            using (Socket taken = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                taken.ExclusiveAddressUse = true;
+                taken.Bind(new IPEndPoint(IPAddress.Parse("198.51.100.1"), 67));
+                Assert.False(BOOTPServer.InitialiseBOOTPServer(new DummyManagedCfgSystem()));
+            }
             Assert.True(BOOTPServer.InitialiseBOOTPServer(new DummyManagedCfgSystem()));
             try
             {
@@ -126,6 +132,12 @@ namespace UpgdWiz.Tests
         [Fact]
         public void TheTimeServerAnswersTwentyBytesOfTime()
         {
+            using (Socket taken = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            {
+                taken.ExclusiveAddressUse = true;
+                taken.Bind(new IPEndPoint(IPAddress.Parse("198.51.100.1"), 37));
+                Assert.False(TimeServer.InitialiseTimeServer());
+            }
             Assert.True(TimeServer.InitialiseTimeServer());
             try
             {
