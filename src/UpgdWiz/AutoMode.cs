@@ -96,9 +96,9 @@ namespace UpgdWiz
                 enabled = true;
 
                 // Each case falls through to the next one down, so trailing arguments are
-                // optional. With 3 arguments only the address is set, and with 7 every setting is
-                // set. More than 7 arguments match no case and set nothing but Enabled.
-                switch (arguments.Length)
+                // optional. With 3 arguments only the address is set, and with 7 or more every
+                // setting is set; arguments past the seventh are not read.
+                switch (Math.Min(arguments.Length, 7))
                 {
                     case 7: auto_close = (String.Compare(arguments[6], "yes", true, CultureInfo.InvariantCulture)) == 0; goto case 6;
                     // A count of 0 means run without limit. A non-numeric count makes

@@ -126,7 +126,9 @@ namespace UpgdWiz
         ///<summary> Add the upgrading PBX's to the list so the server can process them accordingly. </summary>
         public void AddUpgradingSystemToList(WISystems pbx)
         {
-            listUpgradingSystems.Add(pbx);
+            // The worker thread reads and removes from the same list, so each use takes its lock.
+            lock (listUpgradingSystems)
+                listUpgradingSystems.Add(pbx);
         }
 
         /// <summary>
@@ -140,8 +142,9 @@ namespace UpgdWiz
             DateTime lastreport = DateTime.Now;
             while (bw == null || bw.CancellationPending == false)
             {
-                if (listUpgradingSystems.Contains(pbx) == false)
-                    return true;
+                lock (listUpgradingSystems)
+                    if (listUpgradingSystems.Contains(pbx) == false)
+                        return true;
 
                 TimeSpan tsTaken = DateTime.Now.Subtract(st);
                 if (tsTaken.TotalMilliseconds > pbx.CFG.Timeout)
@@ -359,6 +362,7 @@ namespace UpgdWiz
 
                                     // The MAC comparison ignores case, and the first matching
                                     // system is used.
+                                    lock (listUpgradingSystems)
                                     for (int x = 0; x < listUpgradingSystems.Count; x++)
                                     {
                                         if (string.Equals(listUpgradingSystems[x].MAC, mac, StringComparison.CurrentCultureIgnoreCase))
@@ -457,7 +461,8 @@ namespace UpgdWiz
                                         {
                                             // We should remove them from the list straight after we have sent a response as we don't
                                             // want to send lots of BOOTP replies.
-                                            listUpgradingSystems.Remove(aWiSystem);
+                                            lock (listUpgradingSystems)
+                                                listUpgradingSystems.Remove(aWiSystem);
                                         }
 
                                         if (UpgradeWiz.ShouldTrace(TraceEventType.Verbose))

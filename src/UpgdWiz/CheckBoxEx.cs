@@ -102,6 +102,18 @@ namespace UpgdWiz
         }
 
         /// <summary>
+        /// The tooltip is a component of its own, so it goes with the control.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.tTip.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
         /// Property to discriminate between text and check-box
         /// </summary>
         public Rectangle TextRectangle

@@ -41,16 +41,18 @@ namespace UpgdWiz
                     else if (col == 1)
                     {
                         //ip-address of tdm's are sorted according to its parent IP-address.
-                        string add1 = w1.EndPoint.Address.ToString();
-                        string add2 = w2.EndPoint.Address.ToString();
+                        byte[] add1 = w1.EndPoint.Address.GetAddressBytes();
+                        byte[] add2 = w2.EndPoint.Address.GetAddressBytes();
 
 
                         if (w1.IsTDM)
-                            add1 = w1.Parent.EndPoint.Address.ToString();
+                            add1 = w1.Parent.EndPoint.Address.GetAddressBytes();
                         if (w2.IsTDM)
-                            add2 = w2.Parent.EndPoint.Address.ToString();
+                            add2 = w2.Parent.EndPoint.Address.GetAddressBytes();
 
-                        returnVal = String.Compare(add1, add2);
+                        // Byte by byte, so that 198.51.100.9 comes before 198.51.100.10.
+                        for (int i = 0; returnVal == 0 && i < add1.Length && i < add2.Length; i++)
+                            returnVal = add1[i].CompareTo(add2[i]);
                     }
                     else
                         returnVal = String.Compare(i1.SubItems[col].Text, i2.SubItems[col].Text);
