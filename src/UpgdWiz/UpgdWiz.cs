@@ -85,8 +85,8 @@ namespace UpgdWiz
         private TCPDiscovery m_TCPDiscovery;
         private AutoMode GoAuto = new AutoMode();
         private string m_autoModeError = null;
-        private InitialInstallationRequest p;
-        private ConnectedUsingInitialDiscoveryHandler n;
+        private InitialInstallationRequest _initialInstallationRequested;
+        private ConnectedUsingInitialDiscoveryHandler _connectedUsingInitialDiscovery;
         private int sortColumn = -1;
         private bool sortReverse = false;
         private List<CheckBoxEx> m_groupCheckBoxes = new List<CheckBoxEx>();
@@ -145,14 +145,14 @@ namespace UpgdWiz
         /// </summary>
         public InitialInstallationRequest InitialInstallationRequested
         {
-            set { p = value; }
+            set { _initialInstallationRequested = value; }
         }
         /// <summary>
         /// Called on the first connect of the locate display.
         /// </summary>
         public ConnectedUsingInitialDiscoveryHandler ConnectedUsingInitialDiscovery
         {
-            set { n = value; }
+            set { _connectedUsingInitialDiscovery = value; }
         }
         /// <summary>
         /// Every unit listed when the button was pressed, with the credentials given; the one

@@ -69,12 +69,12 @@ namespace UpgdWiz {
                     }
                 }
                 #endregion
-                if (p != null)
-                    p(false);
+                if (_initialInstallationRequested != null)
+                    _initialInstallationRequested(false);
                 #region 8.0 Requirements, login prompt message
                 Login3p2 login3p2Login = null;
                 string finalPasswordForCredentialTransfer = null;
-                bool ipFamilyYSoFamilyForwarding = false;
+                bool bCredentialForwarding = false;
                 // The DevMode registry value enables credential forwarding when any checked item's
                 // parent differs from the first checked item's parent. Forwarding shows the reuse
                 // option on upgrade logins and lets one password be sent to later units.
@@ -84,7 +84,7 @@ namespace UpgdWiz {
                     for (int i = 1; i < lvic.Count; ++i) {
                         WISystems selected = (WISystems)lvic[i].Tag;
                         if (selected.Parent != rootOne.Parent) {
-                            ipFamilyYSoFamilyForwarding = true;
+                            bCredentialForwarding = true;
                             break;
                         }
                     }
@@ -289,8 +289,8 @@ namespace UpgdWiz {
                                                 (WiSys.Version62AndHigher
                                                     && WiSys.SystemMode == WISystems.IPOMode.BRANCH))
                                         ) {
-                                            if(p != null)
-                                                p(true);
+                                            if(_initialInstallationRequested != null)
+                                                _initialInstallationRequested(true);
                                             if (WiSys.Version9p1AndHigher) {
                                                 drResult = login3p2Login.ShowDialog();
                                                 userPwd = login3p2Login.Password;
@@ -337,7 +337,7 @@ namespace UpgdWiz {
                                         Login3p2 plogin = new Login3p2();
                                         if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
                                             plogin.Text = Properties.Resources.sUnitLogin;
-                                            if (ipFamilyYSoFamilyForwarding)
+                                            if (bCredentialForwarding)
                                                 plogin.ShowReuseCredential = true;
                                         }
 
@@ -354,7 +354,7 @@ namespace UpgdWiz {
                                         PasswordDlg dlg = new PasswordDlg(m_dummySystem, bDontUseUsername, displaytype == WizardDisplayTypes.DisplayUpgrade);
                                         if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
                                             dlg.Text = Properties.Resources.sUnitLogin;
-                                            if (ipFamilyYSoFamilyForwarding)
+                                            if (bCredentialForwarding)
                                                 dlg.ShowReuseCredential = true;
                                         }
 
@@ -371,7 +371,7 @@ namespace UpgdWiz {
                                     // The password is kept for transfer only when the selection
                                     // spans several parents and the user ticked reuse.
                                     if (drResult == DialogResult.OK) {
-                                        if (ipFamilyYSoFamilyForwarding) {
+                                        if (bCredentialForwarding) {
                                             if (bSendPasswordToAll)
                                                 finalPasswordForCredentialTransfer = userPwd;
                                         }
@@ -512,16 +512,16 @@ namespace UpgdWiz {
                     // Non-CPU items have 2 subtracted before comparing, and the 4.0 warning fires
                     // when the target is 4 or more while the running version is below 4.
                     if (displaytype == WizardDisplayTypes.DisplayUpgrade) {
-                        int iThird = Convert.ToInt32(
+                        int iMajor = Convert.ToInt32(
                             sys.CFG.Version.Substring(0,
                             sys.CFG.Version.IndexOf('.')));
                         if (!sys.IsCPU)
-                            iThird = iThird - 2;
-                        int piThird = Convert.ToInt32(
+                            iMajor = iMajor - 2;
+                        int piMajor = Convert.ToInt32(
                             sys.Parent.Version.Substring(0,
                             sys.Parent.Version.IndexOf('.')));
 
-                        if (iThird >= 4 && piThird < 4)
+                        if (iMajor >= 4 && piMajor < 4)
                             bIf4 = true;
 
                         if (sys.Parent.CFG != null)
@@ -695,12 +695,12 @@ namespace UpgdWiz {
                     marqueeTimer.Enabled = true;
                     upgrade_worker.RunWorkerAsync(listSystems);
                 }
-                // The n callback fires only on the first locate click, and not while
-                // auto-connecting.
+                // The ConnectedUsingInitialDiscovery callback fires only on the first locate click,
+                // and not while auto-connecting.
                 if (displaytype == WizardDisplayTypes.DisplayLocate && _InitialDiscovery && !bAutoConnecting) {
                     _InitialDiscovery = false;
-                    if (n != null)
-                        n();
+                    if (_connectedUsingInitialDiscovery != null)
+                        _connectedUsingInitialDiscovery();
                 }
                 // This snapshot takes every list item with a non-null Tag, whether checked or not.
                 if (_discoverableIPO == null)
