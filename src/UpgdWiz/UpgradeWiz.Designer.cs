@@ -148,15 +148,15 @@ namespace UpgdWiz
             this.toolStripMenuItemDeselectPBXandEXPs,
             this.toolStripSeparator2,
             this.toolStripUpgrade});
-            this.contextMenuStrip.Name = "contextMenuStrip1";
+            this.contextMenuStrip.Name = "contextMenuStrip";
             resources.ApplyResources(this.contextMenuStrip, "contextMenuStrip");
-            this.contextMenuStrip.Opening += new System.ComponentModel.CancelEventHandler(this.contextMenuStrip1_Opening);
+            this.contextMenuStrip.Opening += new System.ComponentModel.CancelEventHandler(this.contextMenuStrip_Opening);
             // 
             // toolStripSelectDirectory
             // 
             this.toolStripSelectDirectory.Name = "toolStripSelectDirectory";
             resources.ApplyResources(this.toolStripSelectDirectory, "toolStripSelectDirectory");
-            this.toolStripSelectDirectory.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.toolStripSelectDirectory.Click += new System.EventHandler(this.toolStripSelectDirectory_Click);
             // 
             // toolStripRefresh
             // 
@@ -227,7 +227,7 @@ namespace UpgdWiz
             // whoisTimer
             // 
             this.whoisTimer.Interval = 20000;
-            this.whoisTimer.Tick += new System.EventHandler(this.timer1_Tick);
+            this.whoisTimer.Tick += new System.EventHandler(this.whoisTimer_Tick);
             // 
             // upgrade_worker
             // 
@@ -239,7 +239,7 @@ namespace UpgdWiz
             // 
             // marqueeTimer
             // 
-            this.marqueeTimer.Tick += new System.EventHandler(this.timer2_Tick);
+            this.marqueeTimer.Tick += new System.EventHandler(this.marqueeTimer_Tick);
             // 
             // fsWatcherBinDirectory
             // 

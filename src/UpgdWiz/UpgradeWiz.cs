@@ -937,7 +937,7 @@ namespace UpgdWiz {
         /// Select Directory: bin.cfg and the images are read from the folder chosen, which is
         /// remembered for the next start, and the units are found again.
         /// </summary>
-        private void toolStripMenuItem1_Click(object sender, EventArgs e) {
+        private void toolStripSelectDirectory_Click(object sender, EventArgs e) {
             using (FolderBrowserDialog dlg = new FolderBrowserDialog()) {
                 dlg.SelectedPath = m_binDirectory.TrimEnd('\\', '/');
                 if (dlg.ShowDialog(this) != DialogResult.OK)
@@ -1078,7 +1078,7 @@ namespace UpgdWiz {
                 m_TCPDiscovery.StartScan(tbHostName.Text);
         }
 
-        private void timer1_Tick(object sender, EventArgs e) {
+        private void whoisTimer_Tick(object sender, EventArgs e) {
             StartDiscovery();
         }
 
@@ -1332,7 +1332,7 @@ namespace UpgdWiz {
                 toolStripMenuItemSelectAll_Click(sender, e);
         }
 
-        private void contextMenuStrip1_Opening(object sender, CancelEventArgs e) {
+        private void contextMenuStrip_Opening(object sender, CancelEventArgs e) {
             bool rows = pbx_list.Items.Count > 0 && !m_upgrading;
             toolStripSelectDirectory.Enabled = !m_upgrading && !LocateMode;
             toolStripRefresh.Enabled = !m_upgrading;
@@ -1572,7 +1572,7 @@ namespace UpgdWiz {
         /// <summary>
         /// Moves the bar of each row that waits with no measure of its own (Rebooting, Checking).
         /// </summary>
-        private void timer2_Tick(object sender, EventArgs e) {
+        private void marqueeTimer_Tick(object sender, EventArgs e) {
             foreach (ListViewItem lvi in pbx_list.Items) {
                 string status = lvi.SubItems[chStatus.Index].Text;
                 if (status == Properties.Resources.sRebooting || status == Properties.Resources.sChecking) {
