@@ -432,7 +432,7 @@ namespace UpgdWiz
                                         {
                                             // This is a file WITH a subdirectory, which is required for Linux. We don't know what the source directory is.
                                             // We have don't the MAC address to identify the correct sub directory.
-                                            bytes[108] = (byte)(42);
+                                            bytes[108] = (byte)'*';
 
                                             // The MAC string always has exactly 12 characters, so
                                             // this writes offsets 109 to 120.

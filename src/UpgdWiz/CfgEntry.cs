@@ -173,7 +173,7 @@ namespace UpgdWiz
 
                 brn_ver_maj = brn_ver_min = brn_build_num = 0;
 
-                BinaryReader rdr = new BinaryReader((Stream)File.Open(directory + fname,FileMode.Open,FileAccess.Read,FileShare.ReadWrite));
+                BinaryReader rdr = new BinaryReader(File.Open(directory + fname,FileMode.Open,FileAccess.Read,FileShare.ReadWrite));
                 try
                 {
                     byte[] bytes = rdr.ReadBytes(HDR_SIZE);

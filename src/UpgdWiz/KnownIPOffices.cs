@@ -176,11 +176,11 @@ namespace UpgdWiz
                     {
                         MatchCollection matches = WhoIs2.ObtainPBXInformation(reply.Raw);
                         // Only the first match of the raw reply is used to build the system.
-                        WISystems system = new WISystems((CfgFile)null, (WISystems)null, reply.IPAddress, matches[0], "");
+                        WISystems system = new WISystems(null, null, reply.IPAddress, matches[0], "");
                         // Values are written to the underlying DataRow, so the view's filter is
                         // re-applied to the new name. The address cell is replaced with the
                         // address from the reply.
-                        DataRow drow = ((DataRowView)(row).DataBoundItem).Row;
+                        DataRow drow = ((DataRowView)row.DataBoundItem).Row;
                         drow[Properties.Resources.SYSTEMNAME] = system.Name;
                         drow[Properties.Resources.MACADDRESS] = system.MAC;
                         drow[Properties.Resources.SYSTEMTYPE] = system.Type;

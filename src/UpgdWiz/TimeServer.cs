@@ -204,27 +204,27 @@ namespace UpgdWiz
                                 bytes[5] = (byte)(serverNow.Year & 0x00FF);
 
                                 // Skip MS Byte
-                                bytes[6] = (byte)0;
+                                bytes[6] = 0;
                                 bytes[7] = (byte)serverNow.Month;
 
                                 // Skip MS Byte
-                                bytes[8] = (byte)0;
-                                bytes[9] = (byte)((int)serverNow.DayOfWeek);
+                                bytes[8] = 0;
+                                bytes[9] = (byte)serverNow.DayOfWeek;
 
                                 // Skip MS Byte
-                                bytes[10] = (byte)0;
+                                bytes[10] = 0;
                                 bytes[11] = (byte)serverNow.Day;
 
                                 // Skip MS Byte
-                                bytes[12] = (byte)0;
+                                bytes[12] = 0;
                                 bytes[13] = (byte)serverNow.Hour;
 
                                 // Skip MS Byte
-                                bytes[14] = (byte)0;
+                                bytes[14] = 0;
                                 bytes[15] = (byte)serverNow.Minute;
 
                                 // Skip MS Byte
-                                bytes[16] = (byte)0;
+                                bytes[16] = 0;
                                 bytes[17] = (byte)serverNow.Second;
 
                                 bytes[18] = (byte)(serverNow.Millisecond >> 8);

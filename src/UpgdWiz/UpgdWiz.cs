@@ -11,8 +11,6 @@ namespace UpgdWiz
     using System.Windows.Forms;
     using System.Xml.Serialization;
 
-    using BottomBarChild = System.Int32;
-
     public partial class UpgradeWiz : System.Windows.Forms.Form
     {
         #region Member Variables

@@ -485,7 +485,7 @@ namespace UpgdWiz {
                     WISystems sys = (WISystems)lvi.Tag;
                     // A Voicemail item under an IP 500 V3 parent is skipped entirely. The continue
                     // also skips the offline flag and all upgrade checks below.
-                    if (Convert.ToString(sys.Type).Contains("Voicemail") == true &&
+                    if (sys.Type.Contains("Voicemail") == true &&
                         (sys.Parent != null) &&
                         (sys.Parent.Type.Equals("IP 500 V3"))) {
                         continue;
