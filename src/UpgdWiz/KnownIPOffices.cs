@@ -196,12 +196,12 @@ namespace UpgdWiz
         private void deleteToolStripMenuItem_Click(object sender, EventArgs e)
         {
 
-            foreach (DataGridViewRow ipad in dgvKnownOffices.SelectedRows)
+            foreach (DataGridViewRow row in dgvKnownOffices.SelectedRows)
             {
                 // The grid's new-row placeholder cannot be removed, so it is skipped.
-                if (!ipad.IsNewRow)
+                if (!row.IsNewRow)
                 {
-                    this.dgvKnownOffices.Rows.Remove(ipad);
+                    this.dgvKnownOffices.Rows.Remove(row);
                 }
             }
 

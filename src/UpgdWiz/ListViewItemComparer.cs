@@ -11,15 +11,15 @@ namespace UpgdWiz
     class ListViewItemComparer : IComparer
     {
         private int col;
-        private bool direction;
+        private bool descending;
         /// <summary>
         /// column selects the key: 0 is the name, 1 is the address, and any other value is that
-        /// sub-item's text. When forward is true, every result, including tie-breaks, is negated.
+        /// sub-item's text. When descending is true, every result, including tie-breaks, is negated.
         /// </summary>
-        public ListViewItemComparer(int column, bool forward)
+        public ListViewItemComparer(int column, bool descending)
         {
             col = column;
-            this.direction = forward;
+            this.descending = descending;
         }
         public int Compare(object x, object y)
         {
@@ -85,7 +85,7 @@ namespace UpgdWiz
 
                     // Determine whether the sort order is descending.
 
-                    if (direction)
+                    if (descending)
                     {
 
                         // Invert the value returned by String.Compare.
