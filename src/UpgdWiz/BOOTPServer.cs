@@ -84,7 +84,7 @@ namespace UpgdWiz
             return false;
         }
 
-        ///<summary> Initialses the BOOTP server. </summary>
+        ///<summary> Initialises the BOOTP server. </summary>
         public static bool InitialiseBOOTPServer(DummyManagedCfgSystem aDummy)
         {
             // Only the first call creates a server, and later calls return false while one exists.
@@ -202,7 +202,7 @@ namespace UpgdWiz
         /////////////////////////////////////////////////
 
         /// <summary>
-        /// Initialses the BOOTP Server
+        /// Initialises the BOOTP Server
         /// </summary>
         /// 
         /// <param name="aDummy"> The dummy node to use to send messages to the privileged node to get lease information. </param>
@@ -309,7 +309,7 @@ namespace UpgdWiz
         }
 
         /// <summary>
-        /// Upgrade PBX's are stored in this list, the Background agent agent that actually listens 
+        /// Upgrade PBX's are stored in this list, the Background agent that actually listens 
         /// for bootp requests uses this list to process them accordingly.
         /// </summary>
         private void bpWorkerThread_DoWork(object sender, DoWorkEventArgs e)
@@ -431,7 +431,7 @@ namespace UpgdWiz
                                         if (lindex != -1)
                                         {
                                             // This is a file WITH a subdirectory, which is required for Linux. We don't know what the source directory is.
-                                            // We have don't the MAC address to identify the correct sub directory.
+                                            // We use the MAC address to identify the correct sub directory.
                                             bytes[108] = (byte)'*';
 
                                             // The MAC string always has exactly 12 characters, so
@@ -495,7 +495,7 @@ namespace UpgdWiz
         }
 
         /// <summary>
-        /// Triggered when the Background thread has finshed.
+        /// Triggered when the Background thread has finished.
         /// </summary>
         /// 
         /// <param name="sender">Background worker.</param>

@@ -218,7 +218,7 @@ namespace UpgdWiz
                 // The timeout is read only here, when each request is built, so a new Timeout
                 // value takes effect from the next request onward.
                 WebRequest webRequest = base.GetWebRequest(address);
-                webRequest.Timeout = Timeout; // value in millsecs. 
+                webRequest.Timeout = Timeout; // value in milliseconds.
                 return webRequest;
             }
 
