@@ -1,6 +1,6 @@
 // STAND-IN: plays phone system units on the lab network for the wizard to find and upgrade. It is
-// not a unit: it answers the wire contract of the wizard (shared DESIGN.md, section 4) for every unit
-// of a plain text file, and prints a line for each request it answers.
+// not a unit: it answers the wizard's requests (who-is, host query, validate, backup, image transfer)
+// for every unit of a plain text file, and prints a line for each request it answers.
 // Usage (inside the units' namespace): stubs/lab units mono UnitStandIn.exe units.txt
 using System;
 using System.Collections.Generic;
