@@ -21,7 +21,7 @@ namespace UpgdWiz
         // Private Constant Data.                      //
         /////////////////////////////////////////////////
 
-        private const int TFTPPort = 69;
+        public const int TFTPPort = 69;
         private const int BlockSize = 512;
         private const int Retries = 5;
         private const ushort RRQ = 1, WRQ = 2, DATA = 3, ACK = 4, ERROR = 5, OACK = 6;

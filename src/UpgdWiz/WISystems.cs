@@ -107,7 +107,7 @@ namespace UpgdWiz
         public WISystems(CfgFile cfgFile, WISystems parentUnit, IPAddress address, Match record, string localNIC)
         {
             parent = parentUnit ?? this;
-            endPoint = new IPEndPoint(address, 69);
+            endPoint = new IPEndPoint(address, TFTPClient.TFTPPort);
             localNICAddress = localNIC;
             mac = record.Groups["mac"].Value;
             for (int i = 0; i < record.Groups["key"].Captures.Count; ++i)
